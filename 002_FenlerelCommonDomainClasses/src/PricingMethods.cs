@@ -1,0 +1,11 @@
+namespace Fenlerel.Common.DomainClasses
+{
+    /// <summary>
+    /// Modify adjusts a price. Override replaces it.
+    /// </summary>
+    public enum PricingMethods
+    {
+        Modify,
+        Override
+    }
+}

@@ -1,0 +1,13 @@
+namespace Fenlerel.Legacy.Common.Interfaces
+{
+    /// <summary>
+    /// Paging and sort request; PageNumber starts at 0 in the Paged defaults.
+    /// </summary>
+    public interface IPaged
+    {
+        int PageNumber { get; set; }
+        int PageSize { get; set; }
+        string OrderBy { get; set; }
+        bool OrderByAscending { get; set; }
+    }
+}
