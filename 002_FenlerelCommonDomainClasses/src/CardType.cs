@@ -15,5 +15,7 @@ namespace Fenlerel.Common.DomainClasses
         A,
         [Description("Maestro")]
         E,
+        [Description("Unknown")]
+        Unknown,
     }
 }

@@ -22,6 +22,14 @@ namespace Fenlerel.Common.DomainClasses
         [Description("Room service")]
         R,
         [Description("Ticket service")]
-        K
+        K,
+        TakeAway = A, Counter = A, CounterService = A,
+        CollectAtBar = C, Bar = C, ServicePoint = C,
+        TableService = T, Table = T,
+        SeatDelivery = S, Seat = S,
+        Preordered = P, CollectionPoint = P,
+        Delivery = D, RoomDelivery = D, Address = D,
+        RoomService = R, Room = R, Other = R,
+        Ticket = K, PTicket = K, GetEnRoute = K
     }
 }

@@ -14,5 +14,7 @@ namespace Fenlerel.Common.DomainClasses
         M,
         [Description("Accept Order")]
         A,
+        [Description("Order Collection")]
+        OrderCollection,
     }
 }

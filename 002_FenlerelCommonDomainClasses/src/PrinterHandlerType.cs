@@ -16,5 +16,7 @@ namespace Fenlerel.Common.DomainClasses
         R,
         [Description("Test")]
         C,
+        [Description("Cloud Print")]
+        CloudPrint,
     }
 }

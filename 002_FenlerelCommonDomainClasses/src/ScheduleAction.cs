@@ -12,6 +12,11 @@ namespace Fenlerel.Common.DomainClasses
         [Description("Visible but Unavailable")]
         V,
         [Description("Available")]
-        A
+        A,
+        Open = A, OPEN = A,
+        Closed = V, Close = V,
+        NoBookings = N, REMOVED = N,
+        Preorder,
+        CollectionOnly
     }
 }

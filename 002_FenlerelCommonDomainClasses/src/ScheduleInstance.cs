@@ -109,6 +109,8 @@ namespace Fenlerel.Common.DomainClasses
         //If at least one scheduleInstance is active then "available" is returned - this always overrides over settings.
         //If all scheduleInstances are not active then "N" is returned if any of them has action "N", otherwise "V" if any has action "V".
         //If there are no scheduleInstances then "available" is returned.
+        public static ScheduleAction GetScheduleAvailability(ICollection<ScheduleInstance> scheduleInstances) => GetScheduleAvailability(scheduleInstances, DateTime.Now);
+
         public static ScheduleAction GetScheduleAvailability(ICollection<ScheduleInstance> scheduleInstances, DateTime dateTime, bool dateTimeIsInVenueTime = false) {
             var N = false;
             var V = false;

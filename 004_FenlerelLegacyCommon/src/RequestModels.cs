@@ -1,4 +1,3 @@
-using Fenlerel.Core.Entities;
 using System;
 using System.Collections.Generic;
 

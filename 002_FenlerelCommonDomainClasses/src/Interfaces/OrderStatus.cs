@@ -60,5 +60,7 @@ namespace Fenlerel.Common.DomainClasses.Interfaces
         /// </summary>
 		[Description("Refunded")]
 		REFUNDED,
+
+        Placed = SUBMITTED, Accepted = ACKNOWLEDGED, Done = READY, Rejected = REJECTED, Completed = COMPLETED,
     }
 }

@@ -15,6 +15,7 @@ namespace Fenlerel.Mobile.v2.Models
             LogOut,
             SignupSuccess,
             SignupFailed,
+            SecurityCodeSuccess,
         }
         public AuthenticationMessage(object sender, ReasonCode code, string info = null)
             : base(sender)

@@ -5,7 +5,7 @@ using System;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Legacy.Common;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using System.Threading.Tasks;
 using FacebookLoginResult = Fenlerel.Common.DomainClasses.Interfaces.Mobile.LOGIN_Response;
@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
-using Fenlerel.Mobile.v2.Resources;
 using Plugin.DeviceInfo;
 using Xamarin.Essentials;
 
@@ -548,7 +547,7 @@ namespace Fenlerel.Mobile.v2.Services
             return true;
         }
 
-        public async Task<(T response, List<Message> failData)> SendRequestAuthAsync<T>(string endpoint, HttpMethod httpMethod = null, IDictionary<string, string> headers = null, object requestData = null)
+        public async Task<(T Response, List<Message> messages)> SendRequestAuthAsync<T>(string endpoint, HttpMethod httpMethod = null, IDictionary<string, string> headers = null, object data = null)
         {
             if (headers == null)
             {
@@ -558,7 +557,7 @@ namespace Fenlerel.Mobile.v2.Services
             // dictionary is also modified in place.
             headers.Add("Authorization", $"Bearer {this.token}");
 
-            return await this.SendRequestAsync<T>(endpoint, httpMethod, headers, requestData);
+            return await this.SendRequestAsync<T>(endpoint, httpMethod, headers, data);
         }
     }
 }

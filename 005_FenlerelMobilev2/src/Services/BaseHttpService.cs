@@ -51,14 +51,14 @@ namespace Fenlerel.Mobile.v2.Services
 			string endpoint,
 			HttpMethod httpMethod = null,
 			IDictionary<string, string> headers = null,
-			object requestData = null
+			object data = null
 		)
 		{
 			var url = new Uri(new Uri(GlobalSettings.Instance.BaseURL), endpoint);
 
 			var messages = new List<Message>();
 
-			var (content, status) = await SendRequestInternalAsync<string>(url, httpMethod, headers, requestData);
+			var (content, status) = await SendRequestInternalAsync<string>(url, httpMethod, headers, data);
 			if (string.IsNullOrEmpty(content))
 			{
 				if (status == HttpStatusCode.Unauthorized)
@@ -280,7 +280,7 @@ namespace Fenlerel.Mobile.v2.Services
 			{
 				string content = await response.Content.ReadAsStringAsync();
 
-				return (default, response.StatusCode);
+				return ((T)(object)content, response.StatusCode);
 			}
 
 			return (default, response.StatusCode);

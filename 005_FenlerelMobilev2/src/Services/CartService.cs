@@ -5,9 +5,8 @@ using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
-using Fenlerel.Common.DomainClasses.ViewModels.GP;
 using Fenlerel.Common.Models.Requests;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Mobile.v2.Helpers;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
@@ -368,7 +367,7 @@ namespace Fenlerel.Mobile.v2.Services
             return true;
         }
 
-        public async Task<(Guid? orderId, List<Message> messages)> SubmitOrder(
+        public async Task<(Guid? OrderId, List<Message> errors)> SubmitOrder(
             CartModel cart, 
             int securityCode,
             Guid? paymentCardId,

@@ -7,8 +7,6 @@ using MvvmCross.Logging;
 using MvvmCross.Plugin.Messenger;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
-using Fenlerel.Common.DomainClasses.Dto;
-using Fenlerel.Common.DomainClasses.Interfaces.Mobile.Requests;
 using Fenlerel.Common.DomainClasses.ViewModels;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MvvmCross.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Fenlerel.Common.DataEntities.Dto;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 
 namespace Fenlerel.Mobile.v2.Services

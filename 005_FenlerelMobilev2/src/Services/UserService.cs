@@ -12,7 +12,7 @@ using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 
@@ -61,7 +61,7 @@ namespace Fenlerel.Mobile.v2.Services
             return null;
         }
 
-        public async Task<(bool result, List<Message> messages)> UpdateProfile(UpdateProfileRequest newProfile)
+        public async Task<(bool success, List<Message> errors)> UpdateProfile(UpdateProfileRequest newProfile)
         {
             var (result, messages) = await authenticationService.SendRequestAuthAsync<CUSTOMER_DETAIL_Response>(GlobalSettings.Instance.UpdateProfileEndpoint, HttpMethod.Post, data: newProfile);
             if (result != null)
@@ -388,7 +388,7 @@ namespace Fenlerel.Mobile.v2.Services
             return result != null;
         }
 
-        public async Task<(bool result, List<Message> messages)> ForgotPassword(string email, string phoneNumber)
+        public async Task<(bool success, List<Message> errors)> ForgotPassword(string email, string phoneNumber)
         {
             // Uses the unauthenticated SendRequestAsync because recovery happens while the user is
             // signed out. The server messages are returned so the caller can show why it failed.

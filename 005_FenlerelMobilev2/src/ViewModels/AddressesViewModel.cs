@@ -54,6 +54,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         public override void ViewAppearing()
         {
+            base.ViewAppearing();
             // Addresses are reloaded on each appearance so edits made on the add or edit page show
             // up on return. Exceptions are only logged.
             MvxNotifyTask.Create(GetAddresses(), OnMvxNotifyTaskException);

@@ -10,6 +10,7 @@ using MvvmCross.Commands;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin;
+using FieldBinding = MvvmCross.Plugin.FieldBinding;
 using MvvmCross.ViewModels;
 using Rg.Plugins.Popup.Services;
 
@@ -49,7 +50,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             // Favourites come from the cart service. The choices are all categories except the
             // "all" entry, filtered against the cached venue.
             var favs = cartService.CategoryFavourites();
-            var list = await cartService.GetCategories(includeAllCategory: false);
+            var list = await cartService.GetCategories(refresh: false);
             var items = await cartService.UpdateAndFilterCategories(list, venueService.VenueCache);
 
             CategoriesList = items;

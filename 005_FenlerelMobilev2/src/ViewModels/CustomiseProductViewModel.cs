@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
-using Fenlerel.Common.DomainClasses.Orders;
 using Fenlerel.Mobile.v2.Behaviours;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
@@ -503,7 +502,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 {
                     return (false, $"You must select at least {group.SelectionMin} options for {group.Name}");
                 }
-                else if (quantityOrPickerCount > group.SelectionMax)
+                else if (group.SelectionMax != -1 && quantityOrPickerCount > group.SelectionMax)
                 {
                     return (false, $"You've selected too many options for {group.Name}");
                 }

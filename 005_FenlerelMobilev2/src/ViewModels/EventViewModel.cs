@@ -11,7 +11,6 @@ using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using System.Threading.Tasks;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
-using Fenlerel.Common.DomainClasses.Orders;
 using Acr.UserDialogs;
 using Fenlerel.Common.DomainClasses;
 using static Fenlerel.Mobile.v2.Models.VenueTerminalSelectionModel;

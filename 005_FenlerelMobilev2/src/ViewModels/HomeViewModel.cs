@@ -25,6 +25,7 @@ using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Terminal = Fenlerel.Common.DomainClasses.Terminal;
+using Location = Xamarin.Essentials.Location;
 
 namespace Fenlerel.Mobile.v2.ViewModels
 {
@@ -294,7 +295,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         private void OnVenueMessage(VenueMessage message)
         {
-            if (message.Reason == VenueMessage.ReasonCode.ListReceived)
+            if (message.Reason == VenueMessage.ReasonCode.VenueFavouritesChanged)
             {
                 UpdateVenueFavourites();
                 UpdateVenueAvailability(originalVenuesList);
@@ -370,7 +371,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         private void OnScannerMessage(ScannerMessage message)
         {
-            if (message.Reason == ScannerMessage.ReasonCode.Scanned)
+            if (message.Reason == ScannerMessage.ReasonCode.ScannedCode)
             {
                 scannerMessage = message.Code;
             }
@@ -582,7 +583,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         /// <summary>
         /// The stored favourites are toggled here; entry flags and ordering are refreshed when the
-        /// venue service sends ListReceived.
+        /// venue service sends VenueFavouritesChanged.
         /// </summary>
         public void OnToggleFavourite(VenueEntry entry)
         {

@@ -4,7 +4,6 @@ using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using Xamarin.Forms;
-using Fenlerel.Mobile.v2.Extensions;
 using System.IO;
 
 namespace Fenlerel.Mobile.v2.ViewModels

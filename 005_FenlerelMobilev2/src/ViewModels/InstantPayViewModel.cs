@@ -5,10 +5,9 @@ using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
 using Fenlerel.Common.DomainClasses;
-using Fenlerel.Mobile.v2.Extensions;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using System.Threading.Tasks;
 
 namespace Fenlerel.Mobile.v2.ViewModels

@@ -7,7 +7,7 @@ using MvvmCross.Plugin.Messenger;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Acr.UserDialogs;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Common.DomainClasses;
 using Plugin.DeviceInfo;
 

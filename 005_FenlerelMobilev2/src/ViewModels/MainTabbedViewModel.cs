@@ -10,11 +10,7 @@ using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Acr.UserDialogs;
 using Fenlerel.Legacy.Common.AppSettings;
-using Fenlerel.Legacy.Common.AppSettings.KeyGroups;
 using Fenlerel.Common.Models;
-using Fenlerel.Common.DataEntities.RequestModels;
-using Fenlerel.Common.DataEntities.ResponseModels;
-using Fenlerel.Common.DomainClasses.Extensions;
 
 namespace Fenlerel.Mobile.v2.ViewModels
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Fenlerel.Legacy.Common.ResponseModels;
 using Fenlerel.Common.DomainClasses;
 
 namespace Fenlerel.Mobile.v2.ViewModels

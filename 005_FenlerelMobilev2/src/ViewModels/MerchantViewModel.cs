@@ -1,60 +1,83 @@
-using MvvmCross.Forms.Presenters.Attributes;
-using Fenlerel.Mobile.v2.Controllers;
-using Fenlerel.Mobile.v2.PlatformApis;
+using Fenlerel.Common.DomainClasses.Interfaces;
+using Fenlerel.Common.Models.Requests;
+using Fenlerel.Mobile.v2.Models;
+using Fenlerel.Mobile.v2.Services.Interfaces;
+using MvvmCross.Commands;
+using MvvmCross.Logging;
+using MvvmCross.Navigation;
+using MvvmCross.Plugin.FieldBinding;
+using MvvmCross.Plugin.Messenger;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Acr.UserDialogs;
 
 namespace Fenlerel.Mobile.v2.ViewModels
 {
-    [MvxTabbedPagePresentation(TabbedPosition.Root)]
-    public class MerchantViewModel : BaseViewModel
+    /// <summary>
+    /// Settings screen for printer options and for switching merchant services off.
+    /// </summary>
+    public class MerchantViewModel : ExtMvxNavigationViewModel
     {
-        private string printerPort;
-        public string PrinterPort
+        private readonly IMerchantService merchantService;
+        private readonly IMvxMessenger messenger;
+        private readonly IUserDialogs dialogs;
+
+        public INC<string> PrinterPort;
+        public INC<bool> PrintOnAcceptToggle;
+
+
+        public MerchantViewModel(IMvxLogProvider logProvider, IMvxNavigationService navigationService, IMvxMessenger messenger,
+            IMerchantService merchantService, IUserDialogs dialogs)
+        : base(logProvider, navigationService)
         {
-            get { return printerPort; }
-            set
-            {
-                UpdateProperty(ref printerPort, value);
-            }
+            this.merchantService = merchantService;
+            this.messenger = messenger;
+            this.dialogs = dialogs;
+            // Starts empty and false, so these values are not loaded from merchantService when the
+            // screen opens.
+            PrinterPort = new NC<string>("");
+            PrintOnAcceptToggle = new NC<bool>(false);
+            PrintOnAcceptToggle.Changed += PrintOnAcceptToggleChanged;
+            PrinterPort.Changed += PrinterPortChanged;
+            NavBarBackButtonVisible = false;
         }
 
-        private bool printOnAcceptToggle;
-        public bool PrintOnAcceptToggle
-        {
-            get { return printOnAcceptToggle; }
-            set
-            {
-                UpdateProperty(ref printOnAcceptToggle, value);
-            }
-        }
 
         /// <summary>
-        /// Bound to the exit button; clears merchant mode, saves the printer settings and moves to
-        /// the map screen.
+        /// Writes the toggle value straight through to the service, so it takes effect at once
+        /// without a save step.
         /// </summary>
+        private void PrintOnAcceptToggleChanged(object sender, EventArgs e)
+        {
+            merchantService.PrintOnAccept = PrintOnAcceptToggle.Value;
+        }
+        private void PrinterPortChanged(object sender, EventArgs e)
+        {
+        }
+        public override void ViewAppearing()
+        {
+            base.ViewAppearing();
+        }
+
         public void OnExit()
         {
-            UserController userController = new UserController();
-            userController.IsMerchant = false;
-            DataController dataController = new DataController();
-            // The settings are copied into MerchantModel first so that the keys passed to Save are
-            // the MerchantModel property names.
-            dataController.MerchantModel.AreYouAPrinter = PrintOnAcceptToggle;
-            dataController.MerchantModel.Port = PrinterPort;
-            Save(nameof(dataController.MerchantModel.AreYouAPrinter), dataController.MerchantModel.AreYouAPrinter);
-            Save(nameof(dataController.MerchantModel.Port), dataController.MerchantModel.Port);
-
-            // Called after the saves, so the map screen opens with the new settings already
-            // written.
-            ShowViewModel<UberMapViewModel>();
+            // Only publishes a message to subscribers; this view model keeps no state of its own
+            // about whether services are on.
+            messenger.Publish<MerchantServicesMessage>(new MerchantServicesMessage(this, MerchantServicesMessage.ReasonCode.DisableMerchantServices));
         }
 
         /// <summary>
         /// Always shows the "Unable to find Printer" alert; it does not search for a printer.
         /// </summary>
-        public async void OnFindPrinter()
+        public async Task OnFindPrinter()
         {
-            DisplayAlert("Error", "Unable to find Printer", "Ok");
-            return;
+            await dialogs.AlertAsync("Unable to find Printer", "Error", "Ok");
+        }
+
+        private void OnMvxNotifyTaskException(Exception exception)
+        {
+            Log.Error(exception.Message);
         }
     }
 }

@@ -11,10 +11,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Mobile.v2.Behaviours;
 using Fenlerel.Mobile.v2.Models;
-using Fenlerel.Mobile.v2.Persistence;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Fenlerel.Mobile.v2.Views;
 
@@ -246,7 +245,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             switch (message.Reason)
             {
-                case UserMessageReason.ProfileUpdate:
+                case UserMessage.ReasonCode.ProfileUpdate:
                     UpdateFromProfile(message.Profile);
                     break;
             }

@@ -9,26 +9,21 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Fenlerel.Common.DomainClasses;
-using Fenlerel.Common.DomainClasses.Interfaces.Mobile.DependencyServices;
 using Fenlerel.Common.DomainClasses.ViewModels;
 using Fenlerel.Mobile.v2.Behaviours;
 using System.Linq;
 using Fenlerel.Mobile.v2.Models;
-using Fenlerel.Mobile.v2.Persistence;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Message = Fenlerel.Common.DomainClasses.Interfaces.Mobile.Message;
 
-using static Fenlerel.Mobile.v2.Controls.SelectableLogoImage;
 
 using Xamarin.Forms;
 
 using DuoVia.FuzzyStrings;
 
 using AutoMapper;
-using Fenlerel.Mobile.v2.Transformers;
 using Fenlerel.Mobile.v2.Controls;
-using Fenlerel.Mobile.v2.ViewModelOptions;
 using Fenlerel.Mobile.v2.Views;
 
 using System.Timers;

@@ -20,7 +20,6 @@ using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
 using Fenlerel.Mobile.v2.Helpers;
-using Fenlerel.Mobile.v2.Messages;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Fenlerel.Mobile.v2.Views;
@@ -547,7 +546,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             {
                 if (await dialogs.ConfirmAsync("You are not signed in, please login or create an account now.", "Sign In", "Ok", "Cancel"))
                 {
-                    await SetTab("Account", enableBack: false);
+                    await SetTab("Account", popToRoot: false);
                 }
                 return false;
             }
@@ -663,7 +662,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         private void OnSecurityCodeMessage(SecurityCodeMessage obj)
         {
-            if (obj.Reason == SecurityCodeMessage.ReasonCode.Passed)
+            if (obj.Reason == SecurityCodeMessage.ReasonCode.SecurityCodeEntered)
             {
                 passwordResetCodeAccepted = true;
                 passwordResetCode = obj.SecurityNumber;
@@ -825,7 +824,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 }
                 if (sure)
                 {
-                    await SetTab("Account", enableBack: false);
+                    await SetTab("Account", popToRoot: false);
                 }
             }
         }
@@ -1127,7 +1126,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 var result = await dialogs.ConfirmAsync("You have no addresses stored, would you like to add one now?", "Address", "Yes", "Cancel");
                 if (result == true)
                 {
-                    await SetTab("Account", enableBack: false);
+                    await SetTab("Account", popToRoot: false);
                     await NavigationService.Navigate<AddressesViewModel>();
                 }
                 return;

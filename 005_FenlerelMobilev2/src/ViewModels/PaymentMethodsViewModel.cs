@@ -53,6 +53,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         public override void ViewAppearing()
         {
+            base.ViewAppearing();
             // Appearing also happens on the first show, so this can overlap the call made by
             // Initialize. The retreivingCards flag turns the second call into a no-op.
             MvvmCross.ViewModels.MvxNotifyTask.Create(GetPaymentCards(), OnMvxNotifyTaskException);

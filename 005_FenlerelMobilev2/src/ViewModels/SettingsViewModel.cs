@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using GlobalSettings;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.FieldBinding;
@@ -30,7 +29,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             // Seeded from the global setting so the sheet reflects the current environment on
             // open; both are kept in step by the option handlers below.
-            Environment = new NC<EnvironmentType>(GlobalSettings.GlobalSettings.Instance.Environment);
+            Environment = new NC<EnvironmentType>(GlobalSettings.Instance.Environment);
 
             Title = "Settings";
         }
@@ -92,31 +91,31 @@ namespace Fenlerel.Mobile.v2.ViewModels
             var optionList = new List<ActionSheetOption>();
             optionList.Add(new ActionSheetOption(@"Dev", () =>
             {
-                Environment.Value = GlobalSettings.GlobalSettings.Instance.Environment = EnvironmentType.DEV;
+                Environment.Value = GlobalSettings.Instance.Environment = EnvironmentType.DEV;
                 // The logout task is not awaited, so the sheet closes and the field updates before
                 // logout completes; any exception from it is not observed here.
                 authenticationService.LogOutAsync();
             }));
             optionList.Add(new ActionSheetOption(@"UAT", () =>
             {
-                Environment.Value = GlobalSettings.GlobalSettings.Instance.Environment = EnvironmentType.UAT;
+                Environment.Value = GlobalSettings.Instance.Environment = EnvironmentType.UAT;
                 authenticationService.LogOutAsync();
             }));
             optionList.Add(new ActionSheetOption(@"Staging", () =>
             {
-                Environment.Value = GlobalSettings.GlobalSettings.Instance.Environment = EnvironmentType.STAGING;
+                Environment.Value = GlobalSettings.Instance.Environment = EnvironmentType.STAGING;
                 authenticationService.LogOutAsync();
             }));
             optionList.Add(new ActionSheetOption(@"Prod", () =>
             {
                 // The option shown as "Prod" maps to EnvironmentType.NAKED, not a value named
                 // after production.
-                Environment.Value = GlobalSettings.GlobalSettings.Instance.Environment = EnvironmentType.NAKED;
+                Environment.Value = GlobalSettings.Instance.Environment = EnvironmentType.NAKED;
                 authenticationService.LogOutAsync();
             }));
             optionList.Add(new ActionSheetOption(@"Local", () =>
             {
-                Environment.Value = GlobalSettings.GlobalSettings.Instance.Environment = EnvironmentType.LOCAL;
+                Environment.Value = GlobalSettings.Instance.Environment = EnvironmentType.LOCAL;
                 authenticationService.LogOutAsync();
             }));
 

@@ -11,7 +11,7 @@ using Xamarin.Essentials;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 
 using Rg.Plugins.Popup.Services;
 using Fenlerel.Mobile.v2.Views;

@@ -168,7 +168,7 @@ namespace Fenlerel.Mobile.v2.ViewModels {
 
 		void OnServerMessage(ServerMessage message) {
 			switch (message.Reason) {
-				case ServerMessage.ReasonCode.MenuChanged:
+				case ServerMessage.ReasonCode.MenuOutOfDate:
 					menuDirty = true;
 					break;
 			}

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Fenlerel.Mobile.v2.ViewModels;
-using Fenlerel.Mobile.v2.Messages;
 
 namespace Fenlerel.Mobile.v2.Views
 {

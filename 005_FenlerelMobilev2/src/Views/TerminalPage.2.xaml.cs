@@ -9,6 +9,16 @@ namespace Fenlerel.Mobile.v2.Views {
     
     
     public partial class TerminalPage : global::MvvmCross.Forms.Views.MvxContentPage<global::Fenlerel.Mobile.v2.ViewModels.TerminalViewModel> {
+
+        private TerminalPage This;
+        private StretchyListView listView;
+
+        private void __InitComponentRuntime() => global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(TerminalPage));
+
+        private sealed partial class NameScopeHelper1 { internal object[] parentValues; internal TerminalPage root; }
+        private sealed class NameScopeHelper2 { internal object[] parentValues; internal TerminalPage root; internal object LoadDataTemplate() => root.LoadGroupHeaderCell(); }
+        private sealed partial class NameScopeHelper3 { internal object[] parentValues; internal TerminalPage root; }
+        private sealed partial class NameScopeHelper4 { internal object[] parentValues; internal TerminalPage root; }
         
         /// <summary>
         /// Builds the page in code unless a XAML resource or file provider supplies it at runtime

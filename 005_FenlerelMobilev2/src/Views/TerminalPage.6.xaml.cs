@@ -12,12 +12,7 @@ namespace Fenlerel.Mobile.v2.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TerminalPage : MvxContentPage<TerminalViewModel>
     {        
-        public TerminalPage()
-		{
-            InitializeComponent();
-		}
-
-        private sealed partial class ProductCellTemplate
+        private sealed partial class NameScopeHelper4
         {
             /// <summary>
             /// Builds one product row in code: name on top, up to two lines of description in the

@@ -6,7 +6,7 @@ using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 
 namespace Fenlerel.Mobile.v2.Services.Interfaces
 {
@@ -49,6 +49,6 @@ namespace Fenlerel.Mobile.v2.Services.Interfaces
             string endpoint,
             HttpMethod httpMethod = null,
             IDictionary<string, string> headers = null,
-            Object requestData = null);
+            Object data = null);
     }
 }

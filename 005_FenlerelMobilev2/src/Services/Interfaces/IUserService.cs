@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
-using Fenlerel.Legacy.Common.MobileRequestModels;
+using static Fenlerel.Legacy.Common.MobileRequestModels;
 
 namespace Fenlerel.Mobile.v2.Services.Interfaces
 {

@@ -1,7 +1,6 @@
 using System;
 using SQLiteNetExtensions.Attributes;
 using SQLite;
-using Fenlerel.Common.DataEntities.Enums;
 using Fenlerel.Common.DataEntities.Models;
 
 namespace Fenlerel.Common.DataEntities.Models

@@ -1,0 +1,9 @@
+using System;
+
+namespace Fenlerel.Common.DataEntities
+{
+    public class CustomerEntity : BaseEntity
+    {
+        public Guid CustomerEntityID { get; set; }
+    }
+}

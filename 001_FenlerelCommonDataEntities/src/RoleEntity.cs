@@ -1,0 +1,7 @@
+namespace Fenlerel.Common.DataEntities
+{
+    public class RoleEntity
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Fenlerel.Common.DataEntities
+{
+    public class VenueEntity : BaseEntity
+    {
+        public Guid VenueEntityID { get; set; }
+    }
+}

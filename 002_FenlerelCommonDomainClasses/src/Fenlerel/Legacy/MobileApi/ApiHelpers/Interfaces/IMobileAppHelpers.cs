@@ -1,0 +1,6 @@
+namespace Fenlerel.Legacy.MobileApi.ApiHelpers.Interfaces
+{
+    public interface IMobileAppHelpers
+    {
+    }
+}

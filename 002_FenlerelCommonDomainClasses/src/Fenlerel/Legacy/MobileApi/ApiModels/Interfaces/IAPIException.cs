@@ -1,0 +1,6 @@
+namespace Fenlerel.Legacy.MobileApi.ApiModels.Interfaces
+{
+    public interface IAPIException
+    {
+    }
+}

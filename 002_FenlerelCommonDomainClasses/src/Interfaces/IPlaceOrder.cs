@@ -1,0 +1,6 @@
+namespace Fenlerel.Common.DomainClasses.Interfaces
+{
+    public interface IPlaceOrder
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
+{
+    public class ApiVenueDetails : BaseResponse
+    {
+    }
+}

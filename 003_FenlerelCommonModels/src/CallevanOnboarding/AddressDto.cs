@@ -1,0 +1,6 @@
+namespace Fenlerel.Common.Models.CallevanOnboarding
+{
+    public class AddressDto
+    {
+    }
+}
