@@ -13,6 +13,14 @@ namespace Fenlerel.Mobile.v2.Behaviours
         const string validPostcodeRegex = "^[A-Z]{1,2}[0-9R][0-9A-Z]? ?[0-9][ABD-HJLNP-UW-Z]{2}$";
         private Color normalColor;
         private Color normalPlaceholderColor;
+        protected override void OnAttachedTo(ExtEntry bindable)
+        {
+            base.OnAttachedTo(bindable);
+            normalColor = bindable.TextColor;
+            normalPlaceholderColor = bindable.PlaceholderColor;
+            bindable.TextChanged += OnTextChanged;
+        }
+
         protected override void OnDetachingFrom(ExtEntry bindable)
         {
             base.OnDetachingFrom(bindable);
@@ -39,7 +47,7 @@ namespace Fenlerel.Mobile.v2.Behaviours
             }
         }
 
-        bool CheckValid(string text)
+        public static bool CheckValid(string text)
         {
             // Null and empty text both count as invalid, so a cleared field turns red.
             var valid = text != null && Regex.IsMatch(text, validPostcodeRegex);

@@ -37,6 +37,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         public INC<bool> EmailValid;
         public INC<bool> MobileNumberValid;
         public INC<bool> AllValid;
+        public INC<bool> LoginInProgress = new NC<bool>(false);
 
         public ForgotPasswordViewModel(IMvxLogProvider logProvider, IAuthenticationService authenticationService, IMvxMessenger messenger, IMvxNavigationService navigationService, IUserDialogs dialogs, IUserService userService) : base(logProvider, navigationService)
         {

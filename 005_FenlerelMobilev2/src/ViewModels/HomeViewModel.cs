@@ -116,6 +116,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         public INC<bool> VenueSearchActive;
         public INC<bool> SingleCategorySelection = new NC<bool>(false);
         public MvxObservableCollection<CategoryFavourite> CategoryFavs = new MvxObservableCollection<CategoryFavourite>();
+        public MvxObservableCollection<CategoryFavourite> Categories => CategoryFavs;
 
         MvxSubscriptionToken locationMessageToken = null;
         MvxSubscriptionToken venueSearchMessageToken = null;

@@ -4,6 +4,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Forms.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ZXingCustomOverlay = ZXing.Net.Mobile.Forms.ZXingDefaultOverlay;
 
 namespace Fenlerel.Mobile.v2.Views
 {

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Fenlerel.Mobile.v2.ViewModels;
 namespace Fenlerel.Mobile.v2.Views
 {
-    [XamlFilePath("Views/ViewPaymentMethodPage.xaml")]
     public partial class ViewPaymentMethodPage : MvxContentPage<ViewPaymentMethodViewModel>
     {
         /// <summary>

@@ -1,0 +1,14 @@
+using System;
+using System.Globalization;
+using MvvmCross.Converters;
+
+namespace Fenlerel.Mobile.v2.Converters
+{
+    public class IsNullValueConverter : MvxValueConverter
+    {
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value == null;
+        }
+    }
+}
