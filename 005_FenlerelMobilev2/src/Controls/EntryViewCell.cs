@@ -18,7 +18,8 @@ namespace Fenlerel.Mobile.v2.Controls
             BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(EntryViewCell), false, BindingMode.TwoWay);
 
         public static readonly BindableProperty KeyboardProperty =
-            BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(EntryViewCell), Keyboard.Default);
+            BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(EntryViewCell), Keyboard.Default,
+                propertyChanged: (bindable, oldValue, newValue) => ((EntryViewCell)bindable).entry.Keyboard = (Keyboard)newValue);
 
         public static readonly BindableProperty ValidationProperty =
             BindableProperty.Create(nameof(Validation), typeof(ValidationType), typeof(EntryViewCell), ValidationType.Name,
@@ -32,13 +33,14 @@ namespace Fenlerel.Mobile.v2.Controls
 
         /// <summary>
         /// The entry's Text is kept two-way in the derived cell's text property (textPropertyName).
+        /// Keyboard is copied, not bound: ExtEntry replaces a default keyboard by its
+        /// capitalisation keyboard, and a local set would drop a one-way binding.
         /// </summary>
         protected EntryViewCell(string textPropertyName)
         {
             entry = new ExtEntry { VerticalOptions = LayoutOptions.Center };
             entry.SetBinding(Entry.TextProperty, new Binding(textPropertyName, BindingMode.TwoWay, source: this));
             entry.SetBinding(Entry.PlaceholderProperty, new Binding(nameof(Placeholder), source: this));
-            entry.SetBinding(InputView.KeyboardProperty, new Binding(nameof(Keyboard), source: this));
             entry.SetBinding(ExtEntry.AutoCapitalizationProperty, new Binding(nameof(AutoCapitalization), source: this));
         }
 

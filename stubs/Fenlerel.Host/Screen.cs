@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Xamarin.Forms;
+
+namespace Fenlerel.Host
+{
+    /// <summary>
+    /// The phone's touch screen: what a user sees and taps on a page: its elements (table cells and list rows included) and their taps.
+    /// </summary>
+    public static class Screen
+    {
+        public static IEnumerable<Element> Elements(this Element root)
+        {
+            yield return root;
+            IEnumerable<Element> children = ((IElementController)root).LogicalChildren;
+            if (root is TableView table)
+                children = table.Root.SelectMany(section => section);
+            if (root is ListView list && list.ItemsSource != null)
+                children = children.Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<Element>());
+            foreach (var child in children.ToList())
+                foreach (var element in child.Elements())
+                    yield return element;
+        }
+
+        public static T Find<T>(this Element root, Func<T, bool> match = null) where T : Element =>
+            root.Elements().OfType<T>().FirstOrDefault(e => (match == null || match(e)) && Visible(e));
+
+        /// <summary>
+        /// The visible element showing this text (a button, label or cell).
+        /// </summary>
+        public static Element FindText(this Element root, string text) =>
+            root.Elements().FirstOrDefault(e => Visible(e) && TextOf(e) == text);
+
+        public static string TextOf(Element e) =>
+            e is Button b ? b.Text : e is Label l ? l.Text : e is TextCell t ? t.Text :
+            e.GetType().GetProperty("Text")?.GetValue(e) as string;
+
+        static bool Visible(Element e)
+        {
+            for (var x = e; x != null; x = x.Parent)
+                if (x is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Taps the element as a finger would: a button's click, a cell's tap, or the tap gesture on it or its parents.
+        /// </summary>
+        public static void Tap(this Element element)
+        {
+            switch (element)
+            {
+                case Button button:
+                    ((IButtonController)button).SendClicked();
+                    return;
+                case ImageButton imageButton:
+                    ((IButtonController)imageButton).SendClicked();
+                    return;
+                case Cell cell when cell.Parent is ListView list:
+                    var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                    list.NotifyRowTapped(rows.IndexOf(cell), cell);
+                    return;
+                case Cell cell:
+                    typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cell, null);
+                    return;
+            }
+            for (var x = element; x != null; x = x.Parent)
+            {
+                var tap = (x as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap != null)
+                {
+                    tap.SendTapped((View)x);
+                    return;
+                }
+            }
+            throw new InvalidOperationException("Nothing to tap on " + element);
+        }
+
+        public static void TapText(this Element root, string text) =>
+            (root.FindText(text) ?? throw new InvalidOperationException("No \"" + text + "\" on screen")).Tap();
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using MvvmCross;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Fenlerel.Api;
+using Fenlerel.Host;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Fenlerel.Tests.App
+{
+    /// <summary>
+    /// The app started as the host program starts it, against its own API stand-in on a free loopback port and with a
+    /// fresh data folder; the test then works the pages shown, on the UI thread.
+    /// </summary>
+    public sealed class Phone : IAsyncDisposable
+    {
+        public WebApplication Api { get; private set; }
+        public Store Store { get; private set; }
+        public string DataFolder { get; private set; }
+        public PhoneStart Start { get; private set; }
+
+        public static async Task<Phone> StartAsync()
+        {
+            var api = Fenlerel.Api.Program.BuildApp(new[] { "--urls", "http://127.0.0.1:0" }, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            await api.StartAsync();
+            var phone = new Phone { Api = api, Store = api.Services.GetRequiredService<Store>() };
+            phone.DataFolder = Path.Combine(Path.GetTempPath(), "fenlerel-test-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("STUB_DATA_DIR", phone.DataFolder);
+            Environment.SetEnvironmentVariable("FENLEREL_API_URL", api.Urls.First());
+            await phone.RestartAsync();
+            return phone;
+        }
+
+        /// <summary>
+        /// Starts the app again over the same data folder, as a phone does after the app was closed.
+        /// </summary>
+        public async Task RestartAsync()
+        {
+            UserDialogs.Reset();
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                await PopupNavigation.Instance.PopAsync();
+            Start = await PhoneStart.StartAsync();
+        }
+
+        public Task<T> Ui<T>(Func<T> function) => Start.Platform.InvokeAsync(function);
+
+        public Task<T> UiAsync<T>(Func<Task<T>> function) => Start.Platform.InvokeAsync(function);
+
+        public Task Ui(Action action) => Start.Platform.InvokeAsync(() => { action(); return true; });
+
+        public T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
+
+        /// <summary>
+        /// Waits until the probe, run on the UI thread, gives a value (not null, not false).
+        /// </summary>
+        public async Task<T> WaitFor<T>(Func<T> probe, string what, int seconds = 15)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                var value = await Ui(() => { try { return probe(); } catch (Exception) { return default; } });
+                if (value != null && !Equals(value, false))
+                    return value;
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException("Waited for " + what);
+                await Task.Delay(50);
+            }
+        }
+
+        /// <summary>
+        /// Waits until the page shown is of type TPage.
+        /// </summary>
+        public Task<TPage> Shown<TPage>() where TPage : Page =>
+            WaitFor(() => Start.Platform.ShownPage as TPage, typeof(TPage).Name + " shown");
+
+        public async ValueTask DisposeAsync()
+        {
+            await Api.StopAsync();
+            await Api.DisposeAsync();
+        }
+    }
+}
