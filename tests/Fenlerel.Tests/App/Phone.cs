@@ -10,6 +10,9 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Fenlerel.Api;
 using Fenlerel.Host;
+using Fenlerel.Legacy.Common;
+using Fenlerel.Mobile.v2.Services.Interfaces;
+using Fenlerel.Mobile.v2.Views;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -79,6 +82,39 @@ namespace Fenlerel.Tests.App
         /// </summary>
         public Task<TPage> Shown<TPage>() where TPage : Page =>
             WaitFor(() => Start.Platform.ShownPage as TPage, typeof(TPage).Name + " shown");
+
+        /// <summary>
+        /// A start past the tutorial: the customer tabs, Home shown.
+        /// </summary>
+        public async Task<MainTabbedPage> ShowTabsAsync()
+        {
+            Xamarin.Essentials.Preferences.Set("HasSeenIntroduction", true);
+            await RestartAsync();
+            await Shown<HomePage>();
+            return await WaitFor(() => Application.Current.MainPage is MainTabbedPage t && t.Children.Count == 4 ? t : null, "the tabs");
+        }
+
+        /// <summary>
+        /// Taps the tab with this title, as a user does on the tab bar.
+        /// </summary>
+        public Task SelectTab(string title) => Ui(() =>
+        {
+            var tabs = (TabbedPage)Application.Current.MainPage;
+            tabs.CurrentPage = tabs.Children.First(tab => tab.Title == title);
+        });
+
+        /// <summary>
+        /// Registers a customer through the app's own sign-up call, which also logs them in.
+        /// </summary>
+        public async Task SignUpAsync(string email = "ann@example.com", string password = "secret1")
+        {
+            var signedUp = await UiAsync(() => Resolve<IAuthenticationService>().SignupAsync(new MobileRequestModels.RegisterRequest
+            {
+                firstname = "Ann", email = email, password = password, phone = "07700900123", terms = true
+            }));
+            if (!signedUp)
+                throw new InvalidOperationException("Sign-up failed for " + email);
+        }
 
         public async ValueTask DisposeAsync()
         {

@@ -58,10 +58,7 @@ namespace Fenlerel.Tests.App
         {
             await using var phone = await Phone.StartAsync();
             Preferences.Set("HasSeenIntroduction", true);
-            Assert.True(await phone.UiAsync(() => phone.Resolve<IAuthenticationService>().SignupAsync(new Fenlerel.Legacy.Common.MobileRequestModels.RegisterRequest
-            {
-                firstname = "Ann", email = "ann@example.com", password = "secret1", phone = "07700900123", terms = true
-            })));
+            await phone.SignUpAsync();
 
             await phone.RestartAsync();
 
