@@ -13,10 +13,8 @@ namespace Fenlerel.Common.DomainClasses
         V,
         [Description("Available")]
         A,
-        Open = A, OPEN = A,
-        Closed = V, Close = V,
-        NoBookings = N, REMOVED = N,
-        Preorder,
-        CollectionOnly
+        Open = A, OPEN = A, CollectionOnly = A,
+        Closed = V, Close = V, Preorder = V,
+        NoBookings = N, REMOVED = N
     }
 }

@@ -17,6 +17,8 @@ namespace Fenlerel.Host
             IEnumerable<Element> children = ((IElementController)root).LogicalChildren;
             if (root is TableView table)
                 children = table.Root.SelectMany(section => section);
+            if (root is IListViewController headed)
+                children = children.Concat(new[] { headed.HeaderElement, headed.FooterElement }.Where(e => e != null));
             if (root is ListView list && list.ItemsSource != null)
                 children = children.Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<Element>());
             foreach (var child in children.ToList())

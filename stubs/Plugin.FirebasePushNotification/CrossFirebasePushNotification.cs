@@ -35,6 +35,17 @@ namespace Plugin.FirebasePushNotification
         public event FirebasePushNotificationResponseEventHandler OnNotificationAction;
 
         /// <summary>
+        /// Drops every handler, as a new app process starts with none (the host starts the app again in one process).
+        /// </summary>
+        public void Reset()
+        {
+            OnTokenRefresh = null;
+            OnNotificationReceived = null;
+            OnNotificationOpened = null;
+            OnNotificationAction = null;
+        }
+
+        /// <summary>
         /// Raises OnTokenRefresh with the new token. Token keeps reading STUB_PUSH_TOKEN, so set it as well when
         /// Token should give the new value.
         /// </summary>

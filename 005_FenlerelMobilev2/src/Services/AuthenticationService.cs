@@ -91,7 +91,7 @@ namespace Fenlerel.Mobile.v2.Services
         /// </summary>
         public async Task CheckAuthenticationOnResume()
         {
-            var appleAccountID = await SecureStorage.GetAsync(appleUserIdKey);
+            var appleAccountID = await secureStorage.Get(appleUserIdKey);
 
             if (appleSignInService.IsAvailable && !string.IsNullOrEmpty(appleAccountID))
             {

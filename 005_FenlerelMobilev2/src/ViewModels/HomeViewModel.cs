@@ -177,6 +177,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             InitialCameraUpdate.Value = CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(usersPosition.Latitude, usersPosition.Longitude), 15));
             NavBarBackButtonVisible = false;
             NavBarHelpButtonVisible = true;
+            NavBarCameraButtonVisible = true;
 
             lastVenueUpdate = DateTime.MinValue;
             timeWhenSleep = DateTime.MinValue;
@@ -669,7 +670,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         /// <summary>
         /// Rules per venue: a null terminal list gives open and visible; an empty list gives closed
         /// but visible; otherwise a venue is hidden unless some terminal is open or in preorder,
-        /// and is marked closed unless some terminal is in preorder.
+        /// and is marked closed unless some terminal is open.
         /// </summary>
         private void UpdateVenueAvailability(IList<VenueEntry> venues)
         {
@@ -703,9 +704,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                             }
                         }
 
-                        // A venue whose terminals are only open, with none in preorder, is still
-                        // marked closed here.
-                        isClosed = !preorder;
+                        isClosed = !open;
                         isHidden = !(preorder || open);
                     }
                     else

@@ -107,7 +107,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             // A toggle set from a profile matches it and is skipped; only a user tap differs from
             // the stored value and reaches the service.
-            if (BiometricToggle.Value == profile.isFingerPrintEnabled)
+            if (BiometricToggle.Value == (profile.isFingerPrintEnabled ?? false))
             {
                 // Change is due to the result of an update so, ignore it.
                 return;

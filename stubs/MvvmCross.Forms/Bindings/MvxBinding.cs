@@ -36,6 +36,7 @@ namespace MvvmCross.Forms.Bindings
         private ICommand eventCommand;
         private bool pushing;
         private bool writing;
+        private bool changedWhileWriting;
         private bool disposed;
 
         private MvxBinding(object target, string targetName, MvxNode source, BindableProperty bindableProperty,
@@ -124,7 +125,11 @@ namespace MvvmCross.Forms.Bindings
 
         private void OnSourceChanged()
         {
-            if (!writing && !disposed)
+            if (writing)
+            {
+                changedWhileWriting = true;
+            }
+            else if (!disposed)
             {
                 MvxFormsUiThread.Run(Refresh, "Updating binding target " + targetName);
             }
@@ -204,6 +209,7 @@ namespace MvvmCross.Forms.Bindings
                 return;
             }
             writing = true;
+            changedWhileWriting = false;
             try
             {
                 MvxBindingEvaluator.WritePath(path.Steps, context, value);
@@ -215,6 +221,11 @@ namespace MvvmCross.Forms.Bindings
             finally
             {
                 writing = false;
+            }
+            // The source may have answered the write at once with another value (a handler setting it back).
+            if (changedWhileWriting)
+            {
+                Refresh();
             }
         }
 

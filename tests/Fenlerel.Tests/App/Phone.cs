@@ -47,6 +47,7 @@ namespace Fenlerel.Tests.App
         public async Task RestartAsync()
         {
             UserDialogs.Reset();
+            ((Plugin.FirebasePushNotification.FirebasePushNotificationImplementation)Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current).Reset();
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 await PopupNavigation.Instance.PopAsync();
             Start = await PhoneStart.StartAsync();
