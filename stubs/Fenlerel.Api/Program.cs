@@ -150,7 +150,8 @@ namespace Fenlerel.Api
                 await WriteJson(ctx, json);
             });
 
-        /// <summary>A customer call: 401 with an empty body for a missing or unknown bearer token.</summary>
+        /// <summary>A customer call: 401 with an empty body for a missing or unknown bearer token; 403 for a staff token,
+        /// which the server knows but which has no customer.</summary>
         static void Auth(WebApplication app, string path, Func<Customer, string, object> handler) =>
             app.MapPost(path, async ctx =>
             {
@@ -162,7 +163,7 @@ namespace Fenlerel.Api
                     var customer = store.CustomerForToken(Bearer(ctx));
                     if (customer == null)
                     {
-                        ctx.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                        ctx.Response.StatusCode = store.MerchantForToken(Bearer(ctx)) != null ? StatusCodes.Status403Forbidden : StatusCodes.Status401Unauthorized;
                         return;
                     }
                     json = ToJson(handler(customer, body));

@@ -69,10 +69,10 @@ namespace Fenlerel.Mobile.v2.ViewModels
             // reacts to sign-in messages while it is shown.
             authenticationMessageToken = messenger.Subscribe<AuthenticationMessage>(OnAuthentication);
 
-            if (IsLoggedIn.Value && !MerchantServicesEnabled.Value)
+            if (IsLoggedIn.Value)
             {
-                // The result is not awaited or used. This only starts a customer's profile fetch
-                // when the page appears (a staff token has no profile; its 401 would log out).
+                // The result is not awaited or used. This only starts a profile fetch when the
+                // page appears.
                 userService.GetProfile();
             }
 
