@@ -363,8 +363,9 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             messenger.Unsubscribe<SecurityCodeMessage>(securityCodeMessageSubscription);
 
-            // Leaving the screen abandons an instant pay cart.
-            if (Cart.Value.IsInstantPay)
+            // Leaving the screen abandons an instant pay cart; the venue's terms page shown by OnPay
+            // (consentTask set) does not leave it.
+            if (Cart.Value.IsInstantPay && consentTask == null)
             {
                 Cart.Value.CancelInstantPay();
             }

@@ -1,0 +1,550 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using MvvmCross.Navigation;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+using Fenlerel.Host;
+using Fenlerel.Common.DomainClasses;
+using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
+using Fenlerel.Common.DomainClasses.Mobile;
+using Fenlerel.Mobile.v2.Controls;
+using Fenlerel.Mobile.v2.Models;
+using Fenlerel.Mobile.v2.Services.Interfaces;
+using Fenlerel.Mobile.v2.ViewModels;
+using Fenlerel.Mobile.v2.Views;
+
+namespace Fenlerel.Tests.App
+{
+    // Jobs 36-39: the terminal's menu, its groups and search, customising a product, the cart and its pricing.
+    public class MenuTests
+    {
+        [Fact]
+        public async Task Job36_MenuOpensFromHomeThroughVenueAndCollectionPoint()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var home = await phone.Shown<HomePage>();
+            await phone.WaitFor(() => Shop.Shows(home, Shop.OldCrown), "the venue row");
+
+            await phone.Ui(() => Shop.TapOn(home, Shop.OldCrown));
+            var events = await phone.Shown<EventPage>();
+            await phone.WaitFor(() => Shop.Shows(events, "Quiz Night"), "the event row");
+            await phone.Ui(() => Shop.TapOn(events, "Quiz Night"));
+            var points = await phone.Shown<CollectionPointPage>();
+            await phone.WaitFor(() => Shop.Shows(points, "Main Bar"), "the collection point row");
+            Shop.Answer("Confirm", Shop.TomorrowInLondon.ToString("ddd, MMM d \"'\"yy"), "18:00");
+            await phone.Ui(() => Shop.TapOn(points, "Main Bar"));
+
+            var menu = await phone.Shown<TerminalPage>();
+            await phone.WaitFor(() => Shop.Shows(menu, "Drinks"), "the menu groups");
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, Shop.OldCrown)));
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Main Bar")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Service is Closed")));
+        }
+
+        [Fact]
+        public async Task Job36_ClosedTerminalShowsServiceIsClosedAndNoCheckout()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Kitchen");
+
+            await Shop.AddAsync(phone, menu, "Drinks", "Lemonade");
+
+            await phone.WaitFor(() => Shop.Shows(menu, "x1 Lemonade"), "the row's quantity");
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Service is Closed")));
+            Assert.Null(await phone.Ui(() => Shop.Seen(menu).OfType<Button>().FirstOrDefault(b => Shop.Visible(b) && b.Text.StartsWith("Checkout"))));
+        }
+
+        [Theory]
+        [InlineData("V")]
+        [InlineData("N")]
+        public async Task Job36_VenueScheduleClosesOrHidesAMenuGroup(string action)
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.ScheduleMenu(phone, Shop.SnacksMenu, action);
+
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+
+            await phone.WaitFor(() => Shop.Shows(menu, "Drinks"), "the open group");
+            if (action == "V")
+            {
+                await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
+                await phone.WaitFor(() => Shop.Shows(menu, "Chunky Chips"), "the closed group's rows");
+                Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Please check our opening hours")));
+                Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Product unavailable")));
+            }
+            else
+            {
+                Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
+            }
+        }
+
+        [Fact]
+        public async Task Job36_MenuOutOfDateMessageReloadsMenu()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            await Shop.CustomerAsync(phone);
+            var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
+            await Shop.AddAsync(phone, menu, "Hot Drinks", "Americano");
+            lock (phone.Store)
+                phone.Store.Seed.Products.Single(p => p.Name == "Americano").Price = 3.00m;
+            var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.70");
+            await Shop.ChooseServiceAsync(phone, summary, "Take away");
+
+            await Shop.PayAsync(phone, summary);
+            await Shop.EnterCodeAsync(phone, "1234");
+            await phone.WaitFor(() => UserDialogs.LastAlert?.Title == "Order Failed!", "the refusal");
+            Assert.Equal("Your basket is out of date, please review it.", UserDialogs.LastAlert.Message);
+            await phone.Ui(() => Shop.TapOn(summary, "<"));
+
+            await phone.Shown<TerminalPage>();
+            await phone.WaitFor(() => Shop.Shows(menu, "Checkout £3.00"), "the reloaded price");
+            await phone.Ui(() => Shop.TapOn(menu, "Hot Drinks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "£3.00"), "the row's new price");
+        }
+
+        [Fact]
+        public async Task Job37_GroupsExpandCollapseAndSearchFiltersTheMenu()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+
+            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Glass of House Red"), "the expanded rows");
+            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Glass of House Red") == null, "the collapsed group");
+
+            await phone.Ui(() => menu.Find<ImageButton>(b => b.Source is FileImageSource f && f.File == "icon_search").Tap());
+            var search = await phone.WaitFor(() => menu.Find<Entry>(e => e.Placeholder == "Search"), "the search box");
+            await phone.Ui(() => search.Text = "lemon");
+
+            await phone.WaitFor(() => Shop.Shows(menu, "Lemonade"), "the match");
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Pint of Best Bitter")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
+            await phone.Ui(() => search.Text = "");
+            await phone.WaitFor(() => Shop.Shows(menu, "Snacks"), "the groups back");
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Lemonade")));
+        }
+
+        [Fact]
+        public async Task Job37_SearchMatchesOptionNamesAndKeepsGroupsOpen()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
+            await phone.Ui(() => menu.Find<ImageButton>(b => b.Source is FileImageSource f && f.File == "icon_search").Tap());
+            var search = await phone.WaitFor(() => menu.Find<Entry>(e => e.Placeholder == "Search"), "the search box");
+
+            await phone.Ui(() => search.Text = "oat milk");
+            await phone.WaitFor(() => Shop.Shows(menu, "Flat White"), "the product with that option");
+            await phone.Ui(() => Shop.TapOn(menu, "Hot Drinks"));
+
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Flat White")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Americano")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Bakery")));
+        }
+
+        [Fact]
+        public async Task Job38_CustomisedProductGoesIntoTheCart()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Pint of Best Bitter"), "the product row");
+
+            await phone.Ui(() => Shop.TapOn(menu, "Pint of Best Bitter"));
+            var popup = await Shop.CustomisePopupAsync(phone);
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(popup, "Choose 1 option")));
+            await phone.Ui(() => Shop.TapOn(popup, "Half £2.30"));
+            await phone.Ui(() => Shop.TapOn(popup, "+"));
+            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+
+            await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the popup closed");
+            await phone.WaitFor(() => Shop.Shows(menu, "x2 Pint of Best Bitter"), "the row's quantity");
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Checkout £4.60")));
+        }
+
+        [Theory]
+        [InlineData("Counter", "Hot Drinks", "Flat White", "Large £3.60", "Oat milk (+£0.40)", "Checkout £4.00")]
+        [InlineData("Main Bar", "Snacks", "Loaded Nachos", "Jalapenos (+£0.50)", "Guacamole (+£1.00)", "Checkout £8.45")]
+        public async Task Job38_OptionsReplaceOrAddToThePrice(string terminal, string group, string product, string first, string second, string checkout)
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, terminal == "Counter" ? Shop.BeanThere : Shop.OldCrown, terminal);
+
+            await Shop.AddAsync(phone, menu, group, product, first, second);
+
+            await phone.WaitFor(() => Shop.Shows(menu, checkout), checkout);
+        }
+
+        [Fact]
+        public async Task Job38_TooFewOptionsAreRefusedWithTheGroupsMinimum()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.Extras(phone).SelectionMin = 1;
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Loaded Nachos"), "the product row");
+            await phone.Ui(() => Shop.TapOn(menu, "Loaded Nachos"));
+            var popup = await Shop.CustomisePopupAsync(phone);
+
+            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+
+            Assert.Equal("Options", UserDialogs.LastAlert?.Title);
+            Assert.Equal("You must select at least 1 options for Extras", UserDialogs.LastAlert.Message);
+            Assert.Single(PopupNavigation.Instance.PopupStack);
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "x1 Loaded Nachos")));
+        }
+
+        [Theory]
+        [InlineData(2, "Checkout £8.20")]
+        [InlineData(-1, "Checkout £9.20")]
+        public async Task Job38_GroupMaximumLimitsTheOptionsTaken(int max, string checkout)
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.Extras(phone).SelectionMax = max;
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+
+            await Shop.AddAsync(phone, menu, "Snacks", "Loaded Nachos", "Jalapenos (+£0.50)", "Extra cheese (+£0.75)", "Guacamole (+£1.00)");
+
+            await phone.WaitFor(() => Shop.Shows(menu, checkout), checkout);
+        }
+
+        [Fact]
+        public async Task Job38_OptionQuantitiesStopAtTheGroupMaximum()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.Extras(phone).OptionQuantities = true;
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Loaded Nachos"), "the product row");
+            await phone.Ui(() => Shop.TapOn(menu, "Loaded Nachos"));
+            var popup = await Shop.CustomisePopupAsync(phone);
+
+            for (var i = 0; i < 3; i++)
+                await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<Button>(b => b.Text == "+").Tap());
+            Assert.Equal("2", await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<NumberModifierView>().Find<Label>().Text));
+            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+
+            await phone.WaitFor(() => Shop.Shows(menu, "Checkout £7.95"), "the price of two extras");
+        }
+
+        [Fact]
+        public async Task Job38_UnavailableProductCannotBeAdded()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.ScheduleMenu(phone, Shop.SnacksMenu, "V");
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
+            await phone.WaitFor(() => Shop.Shows(menu, "Chunky Chips"), "the product row");
+
+            await phone.Ui(() => Shop.TapOn(menu, "Chunky Chips"));
+            var popup = await Shop.CustomisePopupAsync(phone);
+
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(popup, "Product is not Available")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(popup, "Update Cart")));
+        }
+
+        [Fact]
+        public async Task Job39_SummaryPricesDiscountAndPremiumAndRemovesALine()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var customer = await Shop.CustomerAsync(phone);
+            lock (phone.Store)
+                customer.StaffDiscountPercentage = 10;
+            var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
+            await Shop.AddAsync(phone, menu, "Hot Drinks", "Flat White", "Large £3.60", "Oat milk (+£0.40)");
+            await Shop.AddAsync(phone, menu, "Bakery", "Almond Croissant");
+
+            var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £6.95");
+
+            await phone.WaitFor(() => Shop.Shows(summary, "-£0.70"), "the staff discount");
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "Large, Oat milk")));
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£0.31")));
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£6.56")));
+            await phone.Ui(() => Shop.SwipeAction(summary, "1 x Almond Croissant", "Delete"));
+            await phone.WaitFor(() => Shop.Shows(summary, "£3.78"), "the new total");
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "-£0.40")));
+            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£0.18")));
+            Assert.Null(await phone.Ui(() => Shop.Shows(summary, "1 x Almond Croissant")));
+        }
+
+        [Fact]
+        public async Task Job39_RemovingTheLastLineClosesTheSummary()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
+            await Shop.AddAsync(phone, menu, "Drinks", "Lemonade");
+            var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.00");
+
+            await phone.Ui(() => Shop.SwipeAction(summary, "1 x Lemonade", "Delete"));
+
+            await phone.Shown<TerminalPage>();
+            await phone.WaitFor(() => Shop.Shows(menu, "Lemonade"), "the row without quantity");
+            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Checkout £2.00")));
+        }
+    }
+
+    /// <summary>
+    /// Steps of ordering as a user does them (menu, popups, summary, dialogs) and the seeded ids they need.
+    /// </summary>
+    internal static class Shop
+    {
+        public const string OldCrown = "The Old Crown";
+        public const string BeanThere = "Bean There Coffee";
+        public const string Harbour = "Harbour Fish Bar";
+        public static readonly Guid SnacksMenu = new Guid("77777777-0000-0000-0000-000000000003");
+        static readonly Guid ClosedSchedule = new Guid("55555555-0000-0000-0000-000000000002");
+
+        public static DateTime TomorrowInLondon =>
+            TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Europe/London")).Date.AddDays(1);
+
+        public static void Answer(params string[] answers)
+        {
+            foreach (var answer in answers)
+                UserDialogs.Answers.Enqueue(answer);
+        }
+
+        /// <summary>
+        /// What the user sees: the screen's elements plus the rows of grouped lists.
+        /// </summary>
+        public static IEnumerable<Element> Seen(Element root) =>
+            root.Elements().SelectMany(e => e is ListView list ? new[] { e }.Concat(ListParts(list).SelectMany(Seen)) : new[] { e });
+
+        static IEnumerable<Element> ListParts(ListView list)
+        {
+            if (list.IsGroupingEnabled && list.ItemsSource != null)
+            {
+                var groups = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                for (var g = 0; g < groups.Count; g++)
+                    foreach (var cell in groups.GetGroup(g))
+                        yield return cell;
+            }
+        }
+
+        public static bool Visible(Element e)
+        {
+            for (var x = e; x != null; x = x.Parent)
+                if (x is VisualElement v && !v.IsVisible)
+                    return false;
+            return true;
+        }
+
+        public static Element Shows(Element root, string text) => Seen(root).FirstOrDefault(e => Visible(e) && Screen.TextOf(e) == text);
+
+        /// <summary>
+        /// Taps the text: its button or tap gesture, or else the list row it is in.
+        /// </summary>
+        public static void TapOn(Element root, string text)
+        {
+            var element = Shows(root, text) ?? throw new InvalidOperationException("No \"" + text + "\" on screen");
+            for (var x = element; x != null; x = x.Parent)
+            {
+                if (x is Button || x is ImageButton || (x as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true)
+                {
+                    x.Tap();
+                    return;
+                }
+                if (x is Cell cell)
+                {
+                    TapRow(cell);
+                    return;
+                }
+            }
+            throw new InvalidOperationException("Nothing to tap on \"" + text + "\"");
+        }
+
+        static void TapRow(Cell cell)
+        {
+            var list = (ListView)cell.Parent;
+            if (!list.IsGroupingEnabled)
+            {
+                cell.Tap();
+                return;
+            }
+            var groups = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            for (var g = 0; g < groups.Count; g++)
+            {
+                var index = groups.GetGroup(g).IndexOf(cell);
+                if (index >= 0)
+                {
+                    list.NotifyRowTapped(g, index, cell);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The list row (cell) showing this text.
+        /// </summary>
+        public static Cell OptionRow(Element root, string text)
+        {
+            Element x = Shows(root, text);
+            while (!(x is Cell))
+                x = x.Parent;
+            return (Cell)x;
+        }
+
+        /// <summary>
+        /// Swipes the row showing this text and taps its context action.
+        /// </summary>
+        public static void SwipeAction(Element root, string rowText, string action) =>
+            ((IMenuItemController)OptionRow(root, rowText).ContextActions.Single(m => m.Text == action)).Activate();
+
+        /// <summary>
+        /// A signed-up customer with security code 1234 and a Visa card ending 1111.
+        /// </summary>
+        public static async Task<Customer> CustomerAsync(Phone phone)
+        {
+            await phone.SignUpAsync();
+            Assert.True(await phone.UiAsync(() => phone.Resolve<IUserService>().AddSecurityCode(1234)));
+            lock (phone.Store)
+            {
+                var customer = phone.Store.Customers.Single();
+                Assert.NotNull(phone.Store.AddCard(customer.CustomerEntityID.ToString(), "4111111111111111", "12/30", "Ann"));
+                return customer;
+            }
+        }
+
+        /// <summary>
+        /// Opens the terminal's menu with the app's navigation, as the venue and collection point pages do.
+        /// </summary>
+        public static async Task<TerminalPage> OpenMenuAsync(Phone phone, string venueName, string terminalName, EventResponse eventResponse = null, TerminalSlots slot = null)
+        {
+            var home = await phone.Shown<HomePage>();
+            await phone.WaitFor(() => Shows(home, venueName), "the venue on Home");
+            await phone.UiAsync(async () =>
+            {
+                var venue = (await phone.Resolve<IVenueService>().GetVenues(52.4862, -1.8904)).Single(v => v.Name == venueName);
+                var terminals = eventResponse == null
+                    ? await phone.Resolve<ICartService>().GetTerminals(venue.Id.ToString())
+                    : await phone.Resolve<ICartService>().GetTerminalsForEvent(eventResponse.EventEntityID.ToString());
+                return await phone.Resolve<IMvxNavigationService>().Navigate<TerminalViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
+                {
+                    Venue = venue,
+                    Terminals = terminals.Where(t => t.Name == terminalName).ToList(),
+                    EventGuid = eventResponse?.EventEntityID,
+                    EventResponse = eventResponse,
+                    PreOrderSlot = slot
+                });
+            });
+            var menu = await phone.Shown<TerminalPage>();
+            await phone.WaitFor(() => !menu.ViewModel.LoadingMenu.Value && menu.ViewModel.MenuList.Value.Count > 0, "the menu");
+            return menu;
+        }
+
+        public static async Task<CustomiseProductPage> CustomisePopupAsync(Phone phone) =>
+            await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.OfType<CustomiseProductPage>().FirstOrDefault(), "the customise popup");
+
+        /// <summary>
+        /// Opens the group if needed, taps the product, taps each option and adds it to the cart.
+        /// </summary>
+        public static async Task AddAsync(Phone phone, TerminalPage menu, string group, string product, params string[] options)
+        {
+            if (await phone.Ui(() => ProductRow(menu, product)) == null)
+                await phone.Ui(() => TapOn(menu, group));
+            var row = await phone.WaitFor(() => ProductRow(menu, product), product);
+            await phone.Ui(() => TapOn(menu, Screen.TextOf(row)));
+            var popup = await CustomisePopupAsync(phone);
+            foreach (var option in options)
+                await phone.Ui(() => TapOn(popup, option));
+            await phone.Ui(() => TapOn(popup, "Update Cart"));
+            await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the popup closed");
+        }
+
+        static Element ProductRow(Element menu, string product) =>
+            Seen(menu).FirstOrDefault(e => Visible(e) && Screen.TextOf(e) is string text && Regex.IsMatch(text, @"^(x\d+ )?" + Regex.Escape(product) + "$"));
+
+        public static async Task<OrderSummaryPage> CheckoutAsync(Phone phone, TerminalPage menu, string checkout)
+        {
+            await phone.WaitFor(() => Shows(menu, checkout), checkout);
+            await phone.Ui(() => TapOn(menu, checkout));
+            var summary = await phone.Shown<OrderSummaryPage>();
+            await phone.WaitFor(() => summary.ViewModel.InitializeTask?.Task.IsCompleted, "the summary loaded (discount, tables)");
+            return summary;
+        }
+
+        /// <summary>
+        /// Taps the service row (the first "Please choose") and answers its dialogs; waits for the service shown.
+        /// </summary>
+        public static async Task<Label> ChooseServiceAsync(Phone phone, OrderSummaryPage summary, params string[] answers)
+        {
+            var service = (Label)await phone.Ui(() => Shows(summary, "Please choose"));
+            Answer(answers);
+            await phone.Ui(() => TapOn(summary, "Please choose"));
+            await phone.WaitFor(() => service.Text != "Please choose", "the chosen service");
+            return service;
+        }
+
+        /// <summary>
+        /// Taps Pay once the customer's card shows on the summary, answering the dialogs before payment.
+        /// </summary>
+        public static async Task PayAsync(Phone phone, OrderSummaryPage summary, params string[] answers)
+        {
+            await phone.WaitFor(() => Shows(summary, "Visa *1111"), "the card");
+            Answer(answers);
+            await phone.Ui(() => TapOn(summary, "Pay"));
+        }
+
+        /// <summary>
+        /// Presses the digits on the security code popup.
+        /// </summary>
+        public static async Task EnterCodeAsync(Phone phone, string code)
+        {
+            var popup = await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.OfType<SecurityCodePage>().FirstOrDefault(), "the security code popup");
+            foreach (var digit in code)
+                await phone.Ui(() =>
+                {
+                    var label = (Label)popup.FindText(digit.ToString());
+                    ((Grid)label.Parent).Children.OfType<ImageButton>().Single(b => Grid.GetRow(b) == Grid.GetRow(label) && Grid.GetColumn(b) == Grid.GetColumn(label)).Tap();
+                });
+        }
+
+        /// <summary>
+        /// Gives a venue schedule instance with this action (V closed, N not visible) to a menu group, on the server.
+        /// </summary>
+        public static void ScheduleMenu(Phone phone, Guid menuId, string action)
+        {
+            lock (phone.Store)
+            {
+                var schedule = phone.Store.Seed.Schedules.Single(s => s.ScheduleEntityID == ClosedSchedule);
+                phone.Store.Seed.ScheduleInstances.Add(new ScheduleInstance
+                {
+                    ScheduleInstanceEntityID = Guid.NewGuid(),
+                    VenueEntityID = schedule.VenueEntityID,
+                    ScheduleEntityID = schedule.ScheduleEntityID,
+                    TargetEntityID = menuId,
+                    ScheduleAction = action,
+                    Schedule = schedule
+                });
+            }
+        }
+
+        /// <summary>
+        /// The Loaded Nachos "Extras" group on the server (min 0, max 2, options add to the price).
+        /// </summary>
+        public static ProductVariant Extras(Phone phone)
+        {
+            lock (phone.Store)
+                return phone.Store.Seed.Products.Single(p => p.Name == "Loaded Nachos").ProductVariant.Single();
+        }
+    }
+}
