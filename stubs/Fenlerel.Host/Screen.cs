@@ -7,7 +7,7 @@ using Xamarin.Forms;
 namespace Fenlerel.Host
 {
     /// <summary>
-    /// The phone's touch screen: what a user sees and taps on a page: its elements (table cells and list rows included) and their taps.
+    /// The phone's touch screen: what a user sees and taps on a page: its elements (table cells, list rows and grouped lists' rows included) and their taps.
     /// </summary>
     public static class Screen
     {
@@ -20,7 +20,11 @@ namespace Fenlerel.Host
             if (root is IListViewController headed)
                 children = children.Concat(new[] { headed.HeaderElement, headed.FooterElement }.Where(e => e != null));
             if (root is ListView list && list.ItemsSource != null)
-                children = children.Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<Element>());
+            {
+                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                children = children.Concat(!list.IsGroupingEnabled ? rows.Cast<Element>()
+                    : rows.Cast<Element>().SelectMany((header, i) => new[] { header }.Concat(rows.GetGroup(i).Cast<Element>())));
+            }
             foreach (var child in children.ToList())
                 foreach (var element in child.Elements())
                     yield return element;
@@ -39,7 +43,7 @@ namespace Fenlerel.Host
             e is Button b ? b.Text : e is Label l ? l.Text : e is TextCell t ? t.Text :
             e.GetType().GetProperty("Text")?.GetValue(e) as string;
 
-        static bool Visible(Element e)
+        public static bool Visible(Element e)
         {
             for (var x = e; x != null; x = x.Parent)
                 if (x is VisualElement v && !v.IsVisible)
@@ -48,33 +52,34 @@ namespace Fenlerel.Host
         }
 
         /// <summary>
-        /// Taps the element as a finger would: a button's click, a cell's tap, or the tap gesture on it or its parents.
+        /// Taps the element as a finger would: the nearest of it and its parents that takes a tap, be it a button's
+        /// click, a context action, a tap gesture or a cell's tap (a list row, grouped lists too).
         /// </summary>
         public static void Tap(this Element element)
         {
-            switch (element)
-            {
-                case Button button:
-                    ((IButtonController)button).SendClicked();
-                    return;
-                case ImageButton imageButton:
-                    ((IButtonController)imageButton).SendClicked();
-                    return;
-                case Cell cell when cell.Parent is ListView list:
-                    var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                    list.NotifyRowTapped(rows.IndexOf(cell), cell);
-                    return;
-                case Cell cell:
-                    typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cell, null);
-                    return;
-            }
             for (var x = element; x != null; x = x.Parent)
             {
-                var tap = (x as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                if (tap != null)
+                switch (x)
                 {
-                    tap.SendTapped((View)x);
-                    return;
+                    case IButtonController button when x is Button || x is ImageButton:
+                        button.SendClicked();
+                        return;
+                    case MenuItem item:
+                        ((IMenuItemController)item).Activate();
+                        return;
+                    case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+                        view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+                        return;
+                    case Cell cell when cell.Parent is ListView list && list.IsGroupingEnabled:
+                        var place = ((ITemplatedItemsView<Cell>)list).TemplatedItems.GetGroupAndIndexOfItem(cell.BindingContext);
+                        list.NotifyRowTapped(place.Item1, place.Item2, cell);
+                        return;
+                    case Cell cell when cell.Parent is ListView list:
+                        list.NotifyRowTapped(((ITemplatedItemsView<Cell>)list).TemplatedItems.IndexOf(cell), cell);
+                        return;
+                    case Cell cell:
+                        typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cell, null);
+                        return;
                 }
             }
             throw new InvalidOperationException("Nothing to tap on " + element);

@@ -29,23 +29,23 @@ namespace Fenlerel.Tests.App
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             var home = await phone.Shown<HomePage>();
-            await phone.WaitFor(() => Shop.Shows(home, Shop.OldCrown), "the venue row");
+            await phone.WaitFor(() => home.FindText(Shop.OldCrown), "the venue row");
 
-            await phone.Ui(() => Shop.TapOn(home, Shop.OldCrown));
+            await phone.Ui(() => home.TapText(Shop.OldCrown));
             var events = await phone.Shown<EventPage>();
-            await phone.WaitFor(() => Shop.Shows(events, "Quiz Night"), "the event row");
-            await phone.Ui(() => Shop.TapOn(events, "Quiz Night"));
+            await phone.WaitFor(() => events.FindText("Quiz Night"), "the event row");
+            await phone.Ui(() => events.TapText("Quiz Night"));
             var points = await phone.Shown<CollectionPointPage>();
-            await phone.WaitFor(() => Shop.Shows(points, "Main Bar"), "the collection point row");
+            await phone.WaitFor(() => points.FindText("Main Bar"), "the collection point row");
             Shop.Answer("Confirm", Shop.TomorrowInLondon.ToString("ddd, MMM d \"'\"yy"), "18:00");
-            await phone.Ui(() => Shop.TapOn(points, "Main Bar"));
+            await phone.Ui(() => points.TapText("Main Bar"));
 
             var menu = await phone.Shown<TerminalPage>();
-            await phone.WaitFor(() => Shop.Shows(menu, "Drinks"), "the menu groups");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, Shop.OldCrown)));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Main Bar")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Service is Closed")));
+            await phone.WaitFor(() => menu.FindText("Drinks"), "the menu groups");
+            Assert.NotNull(await phone.Ui(() => menu.FindText("Snacks")));
+            Assert.NotNull(await phone.Ui(() => menu.FindText(Shop.OldCrown)));
+            Assert.NotNull(await phone.Ui(() => menu.FindText("Main Bar")));
+            Assert.Null(await phone.Ui(() => menu.FindText("Service is Closed")));
         }
 
         [Fact]
@@ -57,9 +57,9 @@ namespace Fenlerel.Tests.App
 
             await Shop.AddAsync(phone, menu, "Drinks", "Lemonade");
 
-            await phone.WaitFor(() => Shop.Shows(menu, "x1 Lemonade"), "the row's quantity");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Service is Closed")));
-            Assert.Null(await phone.Ui(() => Shop.Seen(menu).OfType<Button>().FirstOrDefault(b => Shop.Visible(b) && b.Text.StartsWith("Checkout"))));
+            await phone.WaitFor(() => menu.FindText("x1 Lemonade"), "the row's quantity");
+            Assert.NotNull(await phone.Ui(() => menu.FindText("Service is Closed")));
+            Assert.Null(await phone.Ui(() => menu.Elements().OfType<Button>().FirstOrDefault(b => Screen.Visible(b) && b.Text.StartsWith("Checkout"))));
         }
 
         [Theory]
@@ -73,17 +73,17 @@ namespace Fenlerel.Tests.App
 
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
 
-            await phone.WaitFor(() => Shop.Shows(menu, "Drinks"), "the open group");
+            await phone.WaitFor(() => menu.FindText("Drinks"), "the open group");
             if (action == "V")
             {
-                await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
-                await phone.WaitFor(() => Shop.Shows(menu, "Chunky Chips"), "the closed group's rows");
-                Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Please check our opening hours")));
-                Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Product unavailable")));
+                await phone.Ui(() => menu.TapText("Snacks"));
+                await phone.WaitFor(() => menu.FindText("Chunky Chips"), "the closed group's rows");
+                Assert.NotNull(await phone.Ui(() => menu.FindText("Please check our opening hours")));
+                Assert.NotNull(await phone.Ui(() => menu.FindText("Product unavailable")));
             }
             else
             {
-                Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
+                Assert.Null(await phone.Ui(() => menu.FindText("Snacks")));
             }
         }
 
@@ -104,12 +104,12 @@ namespace Fenlerel.Tests.App
             await Shop.EnterCodeAsync(phone, "1234");
             await phone.WaitFor(() => UserDialogs.LastAlert?.Title == "Order Failed!", "the refusal");
             Assert.Equal("Your basket is out of date, please review it.", UserDialogs.LastAlert.Message);
-            await phone.Ui(() => Shop.TapOn(summary, "<"));
+            await phone.Ui(() => summary.TapText("<"));
 
             await phone.Shown<TerminalPage>();
-            await phone.WaitFor(() => Shop.Shows(menu, "Checkout £3.00"), "the reloaded price");
-            await phone.Ui(() => Shop.TapOn(menu, "Hot Drinks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "£3.00"), "the row's new price");
+            await phone.WaitFor(() => menu.FindText("Checkout £3.00"), "the reloaded price");
+            await phone.Ui(() => menu.TapText("Hot Drinks"));
+            await phone.WaitFor(() => menu.FindText("£3.00"), "the row's new price");
         }
 
         [Fact]
@@ -119,21 +119,21 @@ namespace Fenlerel.Tests.App
             await phone.ShowTabsAsync();
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
 
-            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Glass of House Red"), "the expanded rows");
-            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Glass of House Red") == null, "the collapsed group");
+            await phone.Ui(() => menu.TapText("Drinks"));
+            await phone.WaitFor(() => menu.FindText("Glass of House Red"), "the expanded rows");
+            await phone.Ui(() => menu.TapText("Drinks"));
+            await phone.WaitFor(() => menu.FindText("Glass of House Red") == null, "the collapsed group");
 
             await phone.Ui(() => menu.Find<ImageButton>(b => b.Source is FileImageSource f && f.File == "icon_search").Tap());
             var search = await phone.WaitFor(() => menu.Find<Entry>(e => e.Placeholder == "Search"), "the search box");
             await phone.Ui(() => search.Text = "lemon");
 
-            await phone.WaitFor(() => Shop.Shows(menu, "Lemonade"), "the match");
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Pint of Best Bitter")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Snacks")));
+            await phone.WaitFor(() => menu.FindText("Lemonade"), "the match");
+            Assert.Null(await phone.Ui(() => menu.FindText("Pint of Best Bitter")));
+            Assert.Null(await phone.Ui(() => menu.FindText("Snacks")));
             await phone.Ui(() => search.Text = "");
-            await phone.WaitFor(() => Shop.Shows(menu, "Snacks"), "the groups back");
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Lemonade")));
+            await phone.WaitFor(() => menu.FindText("Snacks"), "the groups back");
+            Assert.Null(await phone.Ui(() => menu.FindText("Lemonade")));
         }
 
         [Fact]
@@ -146,12 +146,12 @@ namespace Fenlerel.Tests.App
             var search = await phone.WaitFor(() => menu.Find<Entry>(e => e.Placeholder == "Search"), "the search box");
 
             await phone.Ui(() => search.Text = "oat milk");
-            await phone.WaitFor(() => Shop.Shows(menu, "Flat White"), "the product with that option");
-            await phone.Ui(() => Shop.TapOn(menu, "Hot Drinks"));
+            await phone.WaitFor(() => menu.FindText("Flat White"), "the product with that option");
+            await phone.Ui(() => menu.TapText("Hot Drinks"));
 
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Flat White")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Americano")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Bakery")));
+            Assert.NotNull(await phone.Ui(() => menu.FindText("Flat White")));
+            Assert.Null(await phone.Ui(() => menu.FindText("Americano")));
+            Assert.Null(await phone.Ui(() => menu.FindText("Bakery")));
         }
 
         [Fact]
@@ -160,19 +160,19 @@ namespace Fenlerel.Tests.App
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
-            await phone.Ui(() => Shop.TapOn(menu, "Drinks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Pint of Best Bitter"), "the product row");
+            await phone.Ui(() => menu.TapText("Drinks"));
+            await phone.WaitFor(() => menu.FindText("Pint of Best Bitter"), "the product row");
 
-            await phone.Ui(() => Shop.TapOn(menu, "Pint of Best Bitter"));
+            await phone.Ui(() => menu.TapText("Pint of Best Bitter"));
             var popup = await Shop.CustomisePopupAsync(phone);
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(popup, "Choose 1 option")));
-            await phone.Ui(() => Shop.TapOn(popup, "Half £2.30"));
-            await phone.Ui(() => Shop.TapOn(popup, "+"));
-            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+            Assert.NotNull(await phone.Ui(() => popup.FindText("Choose 1 option")));
+            await phone.Ui(() => popup.TapText("Half £2.30"));
+            await phone.Ui(() => popup.TapText("+"));
+            await phone.Ui(() => popup.TapText("Update Cart"));
 
             await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the popup closed");
-            await phone.WaitFor(() => Shop.Shows(menu, "x2 Pint of Best Bitter"), "the row's quantity");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(menu, "Checkout £4.60")));
+            await phone.WaitFor(() => menu.FindText("x2 Pint of Best Bitter"), "the row's quantity");
+            Assert.NotNull(await phone.Ui(() => menu.FindText("Checkout £4.60")));
         }
 
         [Theory]
@@ -186,7 +186,7 @@ namespace Fenlerel.Tests.App
 
             await Shop.AddAsync(phone, menu, group, product, first, second);
 
-            await phone.WaitFor(() => Shop.Shows(menu, checkout), checkout);
+            await phone.WaitFor(() => menu.FindText(checkout), checkout);
         }
 
         [Fact]
@@ -196,17 +196,17 @@ namespace Fenlerel.Tests.App
             await phone.ShowTabsAsync();
             Shop.Extras(phone).SelectionMin = 1;
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
-            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Loaded Nachos"), "the product row");
-            await phone.Ui(() => Shop.TapOn(menu, "Loaded Nachos"));
+            await phone.Ui(() => menu.TapText("Snacks"));
+            await phone.WaitFor(() => menu.FindText("Loaded Nachos"), "the product row");
+            await phone.Ui(() => menu.TapText("Loaded Nachos"));
             var popup = await Shop.CustomisePopupAsync(phone);
 
-            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+            await phone.Ui(() => popup.TapText("Update Cart"));
 
             Assert.Equal("Options", UserDialogs.LastAlert?.Title);
             Assert.Equal("You must select at least 1 options for Extras", UserDialogs.LastAlert.Message);
             Assert.Single(PopupNavigation.Instance.PopupStack);
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "x1 Loaded Nachos")));
+            Assert.Null(await phone.Ui(() => menu.FindText("x1 Loaded Nachos")));
         }
 
         [Theory]
@@ -221,7 +221,7 @@ namespace Fenlerel.Tests.App
 
             await Shop.AddAsync(phone, menu, "Snacks", "Loaded Nachos", "Jalapenos (+£0.50)", "Extra cheese (+£0.75)", "Guacamole (+£1.00)");
 
-            await phone.WaitFor(() => Shop.Shows(menu, checkout), checkout);
+            await phone.WaitFor(() => menu.FindText(checkout), checkout);
         }
 
         [Fact]
@@ -231,17 +231,17 @@ namespace Fenlerel.Tests.App
             await phone.ShowTabsAsync();
             Shop.Extras(phone).OptionQuantities = true;
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
-            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Loaded Nachos"), "the product row");
-            await phone.Ui(() => Shop.TapOn(menu, "Loaded Nachos"));
+            await phone.Ui(() => menu.TapText("Snacks"));
+            await phone.WaitFor(() => menu.FindText("Loaded Nachos"), "the product row");
+            await phone.Ui(() => menu.TapText("Loaded Nachos"));
             var popup = await Shop.CustomisePopupAsync(phone);
 
             for (var i = 0; i < 3; i++)
                 await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<Button>(b => b.Text == "+").Tap());
             Assert.Equal("2", await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<NumberModifierView>().Find<Label>().Text));
-            await phone.Ui(() => Shop.TapOn(popup, "Update Cart"));
+            await phone.Ui(() => popup.TapText("Update Cart"));
 
-            await phone.WaitFor(() => Shop.Shows(menu, "Checkout £7.95"), "the price of two extras");
+            await phone.WaitFor(() => menu.FindText("Checkout £7.95"), "the price of two extras");
         }
 
         [Fact]
@@ -251,14 +251,14 @@ namespace Fenlerel.Tests.App
             await phone.ShowTabsAsync();
             Shop.ScheduleMenu(phone, Shop.SnacksMenu, "V");
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
-            await phone.Ui(() => Shop.TapOn(menu, "Snacks"));
-            await phone.WaitFor(() => Shop.Shows(menu, "Chunky Chips"), "the product row");
+            await phone.Ui(() => menu.TapText("Snacks"));
+            await phone.WaitFor(() => menu.FindText("Chunky Chips"), "the product row");
 
-            await phone.Ui(() => Shop.TapOn(menu, "Chunky Chips"));
+            await phone.Ui(() => menu.TapText("Chunky Chips"));
             var popup = await Shop.CustomisePopupAsync(phone);
 
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(popup, "Product is not Available")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(popup, "Update Cart")));
+            Assert.NotNull(await phone.Ui(() => popup.FindText("Product is not Available")));
+            Assert.Null(await phone.Ui(() => popup.FindText("Update Cart")));
         }
 
         [Fact]
@@ -275,15 +275,15 @@ namespace Fenlerel.Tests.App
 
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £6.95");
 
-            await phone.WaitFor(() => Shop.Shows(summary, "-£0.70"), "the staff discount");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "Large, Oat milk")));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£0.31")));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£6.56")));
+            await phone.WaitFor(() => summary.FindText("-£0.70"), "the staff discount");
+            Assert.NotNull(await phone.Ui(() => summary.FindText("Large, Oat milk")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("£0.31")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("£6.56")));
             await phone.Ui(() => Shop.SwipeAction(summary, "1 x Almond Croissant", "Delete"));
-            await phone.WaitFor(() => Shop.Shows(summary, "£3.78"), "the new total");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "-£0.40")));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£0.18")));
-            Assert.Null(await phone.Ui(() => Shop.Shows(summary, "1 x Almond Croissant")));
+            await phone.WaitFor(() => summary.FindText("£3.78"), "the new total");
+            Assert.NotNull(await phone.Ui(() => summary.FindText("-£0.40")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("£0.18")));
+            Assert.Null(await phone.Ui(() => summary.FindText("1 x Almond Croissant")));
         }
 
         [Fact]
@@ -298,8 +298,8 @@ namespace Fenlerel.Tests.App
             await phone.Ui(() => Shop.SwipeAction(summary, "1 x Lemonade", "Delete"));
 
             await phone.Shown<TerminalPage>();
-            await phone.WaitFor(() => Shop.Shows(menu, "Lemonade"), "the row without quantity");
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Checkout £2.00")));
+            await phone.WaitFor(() => menu.FindText("Lemonade"), "the row without quantity");
+            Assert.Null(await phone.Ui(() => menu.FindText("Checkout £2.00")));
         }
     }
 
@@ -324,80 +324,11 @@ namespace Fenlerel.Tests.App
         }
 
         /// <summary>
-        /// What the user sees: the screen's elements plus the rows of grouped lists.
-        /// </summary>
-        public static IEnumerable<Element> Seen(Element root) =>
-            root.Elements().SelectMany(e => e is ListView list ? new[] { e }.Concat(ListParts(list).SelectMany(Seen)) : new[] { e });
-
-        static IEnumerable<Element> ListParts(ListView list)
-        {
-            if (list.IsGroupingEnabled && list.ItemsSource != null)
-            {
-                var groups = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                for (var g = 0; g < groups.Count; g++)
-                    foreach (var cell in groups.GetGroup(g))
-                        yield return cell;
-            }
-        }
-
-        public static bool Visible(Element e)
-        {
-            for (var x = e; x != null; x = x.Parent)
-                if (x is VisualElement v && !v.IsVisible)
-                    return false;
-            return true;
-        }
-
-        public static Element Shows(Element root, string text) => Seen(root).FirstOrDefault(e => Visible(e) && Screen.TextOf(e) == text);
-
-        /// <summary>
-        /// Taps the text: its button or tap gesture, or else the list row it is in.
-        /// </summary>
-        public static void TapOn(Element root, string text)
-        {
-            var element = Shows(root, text) ?? throw new InvalidOperationException("No \"" + text + "\" on screen");
-            for (var x = element; x != null; x = x.Parent)
-            {
-                if (x is Button || x is ImageButton || (x as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Any() == true)
-                {
-                    x.Tap();
-                    return;
-                }
-                if (x is Cell cell)
-                {
-                    TapRow(cell);
-                    return;
-                }
-            }
-            throw new InvalidOperationException("Nothing to tap on \"" + text + "\"");
-        }
-
-        static void TapRow(Cell cell)
-        {
-            var list = (ListView)cell.Parent;
-            if (!list.IsGroupingEnabled)
-            {
-                cell.Tap();
-                return;
-            }
-            var groups = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            for (var g = 0; g < groups.Count; g++)
-            {
-                var index = groups.GetGroup(g).IndexOf(cell);
-                if (index >= 0)
-                {
-                    list.NotifyRowTapped(g, index, cell);
-                    return;
-                }
-            }
-        }
-
-        /// <summary>
         /// The list row (cell) showing this text.
         /// </summary>
         public static Cell OptionRow(Element root, string text)
         {
-            Element x = Shows(root, text);
+            Element x = root.FindText(text);
             while (!(x is Cell))
                 x = x.Parent;
             return (Cell)x;
@@ -430,7 +361,7 @@ namespace Fenlerel.Tests.App
         public static async Task<TerminalPage> OpenMenuAsync(Phone phone, string venueName, string terminalName, EventResponse eventResponse = null, TerminalSlots slot = null)
         {
             var home = await phone.Shown<HomePage>();
-            await phone.WaitFor(() => Shows(home, venueName), "the venue on Home");
+            await phone.WaitFor(() => home.FindText(venueName), "the venue on Home");
             await phone.UiAsync(async () =>
             {
                 var venue = (await phone.Resolve<IVenueService>().GetVenues(52.4862, -1.8904)).Single(v => v.Name == venueName);
@@ -460,23 +391,23 @@ namespace Fenlerel.Tests.App
         public static async Task AddAsync(Phone phone, TerminalPage menu, string group, string product, params string[] options)
         {
             if (await phone.Ui(() => ProductRow(menu, product)) == null)
-                await phone.Ui(() => TapOn(menu, group));
+                await phone.Ui(() => menu.TapText(group));
             var row = await phone.WaitFor(() => ProductRow(menu, product), product);
-            await phone.Ui(() => TapOn(menu, Screen.TextOf(row)));
+            await phone.Ui(() => menu.TapText(Screen.TextOf(row)));
             var popup = await CustomisePopupAsync(phone);
             foreach (var option in options)
-                await phone.Ui(() => TapOn(popup, option));
-            await phone.Ui(() => TapOn(popup, "Update Cart"));
+                await phone.Ui(() => popup.TapText(option));
+            await phone.Ui(() => popup.TapText("Update Cart"));
             await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the popup closed");
         }
 
         static Element ProductRow(Element menu, string product) =>
-            Seen(menu).FirstOrDefault(e => Visible(e) && Screen.TextOf(e) is string text && Regex.IsMatch(text, @"^(x\d+ )?" + Regex.Escape(product) + "$"));
+            menu.Elements().FirstOrDefault(e => Screen.Visible(e) && Screen.TextOf(e) is string text && Regex.IsMatch(text, @"^(x\d+ )?" + Regex.Escape(product) + "$"));
 
         public static async Task<OrderSummaryPage> CheckoutAsync(Phone phone, TerminalPage menu, string checkout)
         {
-            await phone.WaitFor(() => Shows(menu, checkout), checkout);
-            await phone.Ui(() => TapOn(menu, checkout));
+            await phone.WaitFor(() => menu.FindText(checkout), checkout);
+            await phone.Ui(() => menu.TapText(checkout));
             var summary = await phone.Shown<OrderSummaryPage>();
             await phone.WaitFor(() => summary.ViewModel.InitializeTask?.Task.IsCompleted, "the summary loaded (discount, tables)");
             return summary;
@@ -487,9 +418,9 @@ namespace Fenlerel.Tests.App
         /// </summary>
         public static async Task<Label> ChooseServiceAsync(Phone phone, OrderSummaryPage summary, params string[] answers)
         {
-            var service = (Label)await phone.Ui(() => Shows(summary, "Please choose"));
+            var service = (Label)await phone.Ui(() => summary.FindText("Please choose"));
             Answer(answers);
-            await phone.Ui(() => TapOn(summary, "Please choose"));
+            await phone.Ui(() => summary.TapText("Please choose"));
             await phone.WaitFor(() => service.Text != "Please choose", "the chosen service");
             return service;
         }
@@ -499,9 +430,9 @@ namespace Fenlerel.Tests.App
         /// </summary>
         public static async Task PayAsync(Phone phone, OrderSummaryPage summary, params string[] answers)
         {
-            await phone.WaitFor(() => Shows(summary, "Visa *1111"), "the card");
+            await phone.WaitFor(() => summary.FindText("Visa *1111"), "the card");
             Answer(answers);
-            await phone.Ui(() => TapOn(summary, "Pay"));
+            await phone.Ui(() => summary.TapText("Pay"));
         }
 
         /// <summary>

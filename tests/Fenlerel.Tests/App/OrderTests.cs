@@ -9,6 +9,7 @@ using Fenlerel.Host;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Common.DomainClasses.Mobile;
+using Fenlerel.Mobile.v2;
 using Fenlerel.Mobile.v2.Controls;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using Fenlerel.Mobile.v2.Views;
@@ -74,9 +75,9 @@ namespace Fenlerel.Tests.App
 
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £4.20");
 
-            await phone.WaitFor(() => Shop.Shows(summary, "Visa *1111"), "the card");
+            await phone.WaitFor(() => summary.FindText("Visa *1111"), "the card");
             foreach (var text in new[] { "Review Order", "Please choose", "Tip: 0%", "Cutlery", "No cutlery", "1 x Pint of Best Bitter", "Pint", "£4.20", "Order Total" })
-                Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, text)));
+                Assert.NotNull(await phone.Ui(() => summary.FindText(text)));
         }
 
         [Fact]
@@ -89,14 +90,14 @@ namespace Fenlerel.Tests.App
             await Shop.AddAsync(phone, menu, "Snacks", "Chunky Chips");
             Shop.ScheduleMenu(phone, Shop.SnacksMenu, "V");
             await phone.Ui(() => Application.Current.SendResume());
-            await phone.WaitFor(() => Shop.Shows(menu, "Product unavailable"), "the closed group after the schedules are read again");
+            await phone.WaitFor(() => menu.FindText("Product unavailable"), "the closed group after the schedules are read again");
 
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £5.50");
 
             Assert.Equal("Products Unavailable", UserDialogs.LastAlert?.Title);
-            await phone.WaitFor(() => Shop.Shows(summary, "1 x Lemonade"), "the remaining line");
-            Assert.Null(await phone.Ui(() => Shop.Shows(summary, "1 x Chunky Chips")));
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£2.00")));
+            await phone.WaitFor(() => summary.FindText("1 x Lemonade"), "the remaining line");
+            Assert.Null(await phone.Ui(() => summary.FindText("1 x Chunky Chips")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("£2.00")));
         }
 
         [Fact]
@@ -111,9 +112,9 @@ namespace Fenlerel.Tests.App
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.00");
 
             var service = "Pre order: " + slot.Time.ToString("HH:mm ddd, MMM d \"'\"yy");
-            await phone.WaitFor(() => Shop.Shows(summary, service), service);
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "Team name")));
-            await phone.Ui(() => Shop.TapOn(summary, service));
+            await phone.WaitFor(() => summary.FindText(service), service);
+            Assert.NotNull(await phone.Ui(() => summary.FindText("Team name")));
+            await phone.Ui(() => summary.TapText(service));
             Assert.DoesNotContain(UserDialogs.Shown, d => d.Title == "Service");
         }
 
@@ -187,7 +188,7 @@ namespace Fenlerel.Tests.App
             var service = await Shop.ChooseServiceAsync(phone, summary, "Room service", "Snug");
             await phone.WaitFor(() => service.Text == "Room service: Room Snug", "the room");
             Shop.Answer("Seat delivery", "Row B", "10");
-            await phone.Ui(() => Shop.TapOn(summary, service.Text));
+            await phone.Ui(() => summary.TapText(service.Text));
 
             await phone.WaitFor(() => service.Text == "Seat delivery: Seat Row B10", "the seat");
             Assert.Contains(UserDialogs.Shown, d => d.Title == "Seat" && d.Buttons.SequenceEqual(new[] { "1", "2", "3", "4", "5", "6", "7", "8", "10", "12", "Cancel" }));
@@ -205,7 +206,7 @@ namespace Fenlerel.Tests.App
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar", quiz);
             await Shop.AddAsync(phone, menu, "Drinks", "Lemonade");
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.00");
-            var service = (Label)await phone.Ui(() => Shop.Shows(summary, "Please choose"));
+            var service = (Label)await phone.Ui(() => summary.FindText("Please choose"));
 
             foreach (var (answers, shown, alert) in new[]
             {
@@ -215,7 +216,7 @@ namespace Fenlerel.Tests.App
             })
             {
                 Shop.Answer(answers);
-                await phone.Ui(() => Shop.TapOn(summary, service.Text));
+                await phone.Ui(() => summary.TapText(service.Text));
                 await phone.WaitFor(() => service.Text == shown, shown);
                 await Shop.PayAsync(phone, summary);
                 await phone.WaitFor(() => UserDialogs.LastAlert?.Message == alert, alert);
@@ -258,7 +259,7 @@ namespace Fenlerel.Tests.App
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.95");
 
             Shop.Answer("Delivery", "Yes");
-            await phone.Ui(() => Shop.TapOn(summary, "Please choose"));
+            await phone.Ui(() => summary.TapText("Please choose"));
 
             await phone.Shown<AddressesPage>();
             Assert.Equal("Account", await phone.Ui(() => ((TabbedPage)Application.Current.MainPage).CurrentPage.Title));
@@ -277,13 +278,13 @@ namespace Fenlerel.Tests.App
             await Shop.ChooseServiceAsync(phone, summary, "Collect at bar");
 
             Shop.Answer("20%");
-            await phone.Ui(() => Shop.TapOn(summary, "Tip: 0%"));
+            await phone.Ui(() => summary.TapText("Tip: 0%"));
             Shop.Answer("Add cutlery");
-            await phone.Ui(() => Shop.TapOn(summary, "No cutlery"));
-            await phone.Ui(() => Shop.Seen(summary).OfType<ExtEditor>().Single().Text = "By the window");
-            await phone.Ui(() => Shop.Seen(summary).OfType<ExtEntry>().Single(e => e.Placeholder == "Enter code...").Text = "SPRING");
-            await phone.WaitFor(() => Shop.Shows(summary, "£4.20"), "the total with the tip");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "£0.70")));
+            await phone.Ui(() => summary.TapText("No cutlery"));
+            await phone.Ui(() => summary.Elements().OfType<ExtEditor>().Single().Text = "By the window");
+            await phone.Ui(() => summary.Elements().OfType<ExtEntry>().Single(e => e.Placeholder == "Enter code...").Text = "SPRING");
+            await phone.WaitFor(() => summary.FindText("£4.20"), "the total with the tip");
+            Assert.NotNull(await phone.Ui(() => summary.FindText("£0.70")));
             await Shop.PayAsync(phone, summary, "Confirm");
             await Shop.EnterCodeAsync(phone, "1234");
 
@@ -309,7 +310,7 @@ namespace Fenlerel.Tests.App
             await Shop.AddAsync(phone, menu, "Fish & Chips", "Mushy Peas");
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £1.50");
             await Shop.ChooseServiceAsync(phone, summary, "Take away");
-            await phone.Ui(() => Shop.Seen(summary).OfType<ExtEntry>().Single(e => e.Placeholder == "Enter code...").Text = code);
+            await phone.Ui(() => summary.Elements().OfType<ExtEntry>().Single(e => e.Placeholder == "Enter code...").Text = code);
 
             await Shop.PayAsync(phone, summary);
             await Shop.EnterCodeAsync(phone, "1234");
@@ -344,7 +345,7 @@ namespace Fenlerel.Tests.App
 
             await Shop.PayAsync(phone, summary);
             Assert.Equal("The field 'Team name' is required.", UserDialogs.LastAlert?.Message);
-            await phone.Ui(() => Shop.Seen(summary).OfType<ExtEditor>().Single().Text = "Quiz Whizzes");
+            await phone.Ui(() => summary.Elements().OfType<ExtEditor>().Single().Text = "Quiz Whizzes");
             await Shop.PayAsync(phone, summary, "Confirm");
             await Shop.EnterCodeAsync(phone, "1234");
 
@@ -369,7 +370,7 @@ namespace Fenlerel.Tests.App
             await Shop.PayAsync(phone, summary);
 
             Assert.Equal("Please choose cutlery", UserDialogs.LastAlert?.Message);
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "Please choose")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("Please choose")));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 
@@ -388,10 +389,10 @@ namespace Fenlerel.Tests.App
             await Shop.PayAsync(phone, summary, "Confirm");
 
             var terms = await phone.Shown<TermsPage>();
-            await phone.WaitFor(() => Shop.Seen(terms).Any(e => Screen.TextOf(e)?.StartsWith("By ordering you agree to The Old Crown's terms") == true), "the venue's terms");
-            await phone.Ui(() => Shop.TapOn(terms, "Accept"));
-            var marketing = await phone.WaitFor(() => phone.Start.Platform.ShownPage is TermsPage page && page != terms && Shop.Shows(page, "Marketing") != null ? page : null, "the marketing question");
-            await phone.Ui(() => Shop.TapOn(marketing, marketingAnswer));
+            await phone.WaitFor(() => terms.Elements().Any(e => Screen.TextOf(e)?.StartsWith("By ordering you agree to The Old Crown's terms") == true), "the venue's terms");
+            await phone.Ui(() => terms.TapText("Accept"));
+            var marketing = await phone.WaitFor(() => phone.Start.Platform.ShownPage is TermsPage page && page != terms && page.FindText("Marketing") != null ? page : null, "the marketing question");
+            await phone.Ui(() => marketing.TapText(marketingAnswer));
             await Shop.EnterCodeAsync(phone, "1234");
 
             await phone.Shown<OrderDetailsPage>();
@@ -419,7 +420,7 @@ namespace Fenlerel.Tests.App
             await Shop.PayAsync(phone, summary, "Confirm");
 
             var terms = await phone.Shown<TermsPage>();
-            await phone.Ui(() => Shop.TapOn(terms, answer));
+            await phone.Ui(() => terms.TapText(answer));
 
             await phone.WaitFor(() => UserDialogs.LastAlert?.Message == "Could not place order, venue requires acceptance of terms and conditions.", "the alert");
             Assert.Same(summary, await phone.Shown<OrderSummaryPage>());
@@ -447,17 +448,17 @@ namespace Fenlerel.Tests.App
             await Shop.EnterCodeAsync(phone, "1234");
 
             var details = await phone.Shown<OrderDetailsPage>();
-            await phone.WaitFor(() => Shop.Shows(details, "1001"), "the order number");
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(details, "1 x Pint of Best Bitter")));
+            await phone.WaitFor(() => details.FindText("1001"), "the order number");
+            Assert.NotNull(await phone.Ui(() => details.FindText("1 x Pint of Best Bitter")));
             var order = PlacedOrder(phone);
             Assert.Equal(2.30m, order.Total);
             Assert.Equal(OrderDelivery.C, order.DeliveryType);
             Assert.Contains("Half", order.OrderItems.Single().ProductOption);
-            Assert.Contains(UserDialogs.Shown, d => d.Title == "Are you over 18?");
-            await phone.Ui(() => Shop.TapOn(details, "<"));
+            Assert.Contains(UserDialogs.Shown, d => d.Title == GlobalSettings.Instance.AlcoholConfirmMessage);
+            await phone.Ui(() => details.TapText("<"));
             await phone.Shown<TerminalPage>();
-            await phone.WaitFor(() => Shop.Shows(menu, "Pint of Best Bitter"), "the row without quantity");
-            Assert.Null(await phone.Ui(() => Shop.Shows(menu, "Checkout £2.30")));
+            await phone.WaitFor(() => menu.FindText("Pint of Best Bitter"), "the row without quantity");
+            Assert.Null(await phone.Ui(() => menu.FindText("Checkout £2.30")));
         }
 
         [Fact]
@@ -470,7 +471,7 @@ namespace Fenlerel.Tests.App
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.95");
 
             Shop.Answer("Ok");
-            await phone.Ui(() => Shop.TapOn(summary, "Pay"));
+            await phone.Ui(() => summary.TapText("Pay"));
 
             await phone.Shown<AccountPage>();
             Assert.Equal("Sign In", UserDialogs.Shown.Last(d => d.Kind == UserDialogs.DialogKind.Confirm).Title);
@@ -523,7 +524,7 @@ namespace Fenlerel.Tests.App
             await Shop.EnterCodeAsync(phone, "9999");
 
             var popup = PopupNavigation.Instance.PopupStack.OfType<SecurityCodePage>().Single();
-            await phone.WaitFor(() => Shop.Shows(popup, "Invalid security code, please try again."), "the refusal");
+            await phone.WaitFor(() => popup.FindText("Invalid security code, please try again."), "the refusal");
             lock (phone.Store)
                 Assert.Empty(phone.Store.Orders);
             await Shop.EnterCodeAsync(phone, "1234");
@@ -540,9 +541,9 @@ namespace Fenlerel.Tests.App
             await Shop.AddAsync(phone, menu, "Bakery", "Almond Croissant");
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.95");
             await Shop.ChooseServiceAsync(phone, summary, "Take away");
-            await phone.WaitFor(() => Shop.Shows(summary, "Visa *1111"), "the card");
+            await phone.WaitFor(() => summary.FindText("Visa *1111"), "the card");
 
-            await phone.Ui(() => { Shop.TapOn(summary, "Pay"); Shop.TapOn(summary, "Pay"); });
+            await phone.Ui(() => { summary.TapText("Pay"); summary.TapText("Pay"); });
             await Shop.EnterCodeAsync(phone, "1234");
 
             await phone.Shown<OrderDetailsPage>();
@@ -561,7 +562,7 @@ namespace Fenlerel.Tests.App
             await Shop.AddAsync(phone, menu, "Bakery", "Almond Croissant");
             var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.95");
             await Shop.ChooseServiceAsync(phone, summary, "Take away");
-            await phone.WaitFor(() => Shop.Shows(summary, "Visa *1111"), "the card");
+            await phone.WaitFor(() => summary.FindText("Visa *1111"), "the card");
             lock (phone.Store)
                 customer.Cards.Clear();
 
@@ -571,7 +572,7 @@ namespace Fenlerel.Tests.App
             await phone.WaitFor(() => UserDialogs.LastAlert?.Title == "Order Failed!", "the refusal");
             Assert.Equal("Please add a payment card", UserDialogs.LastAlert.Message);
             Assert.Same(summary, phone.Start.Platform.ShownPage);
-            Assert.NotNull(await phone.Ui(() => Shop.Shows(summary, "1 x Almond Croissant")));
+            Assert.NotNull(await phone.Ui(() => summary.FindText("1 x Almond Croissant")));
         }
 
         [Fact]
@@ -582,14 +583,14 @@ namespace Fenlerel.Tests.App
             await Shop.CustomerAsync(phone);
             var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
 
-            await phone.Ui(() => Shop.TapOn(menu, "Instant Pay"));
+            await phone.Ui(() => menu.TapText("Instant Pay"));
             var instant = await phone.Shown<InstantPayPage>();
             await phone.Ui(() => instant.Find<Entry>().Text = "12.50");
-            await phone.WaitFor(() => Shop.Shows(instant, "Checkout £12.50"), "the checkout button");
-            await phone.Ui(() => Shop.TapOn(instant, "Checkout £12.50"));
+            await phone.WaitFor(() => instant.FindText("Checkout £12.50"), "the checkout button");
+            await phone.Ui(() => instant.TapText("Checkout £12.50"));
             var summary = await phone.Shown<OrderSummaryPage>();
-            await phone.WaitFor(() => Shop.Shows(summary, "1 x Instant Pay"), "the amount line");
-            Assert.Null(await phone.Ui(() => Shop.Shows(summary, "Service")));
+            await phone.WaitFor(() => summary.FindText("1 x Instant Pay"), "the amount line");
+            Assert.Null(await phone.Ui(() => summary.FindText("Service")));
             await Shop.PayAsync(phone, summary);
             await Shop.EnterCodeAsync(phone, "1234");
 
@@ -607,16 +608,16 @@ namespace Fenlerel.Tests.App
             lock (phone.Store)
                 phone.Store.Seed.Venues.Single(v => v.Name == Shop.BeanThere).Terms = "<p>Bean There's terms.</p>";
             var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
-            await phone.Ui(() => Shop.TapOn(menu, "Instant Pay"));
+            await phone.Ui(() => menu.TapText("Instant Pay"));
             var instant = await phone.Shown<InstantPayPage>();
             await phone.Ui(() => instant.Find<Entry>().Text = "8");
-            await phone.WaitFor(() => Shop.Shows(instant, "Checkout £8.00"), "the checkout button");
-            await phone.Ui(() => Shop.TapOn(instant, "Checkout £8.00"));
+            await phone.WaitFor(() => instant.FindText("Checkout £8.00"), "the checkout button");
+            await phone.Ui(() => instant.TapText("Checkout £8.00"));
             var summary = await phone.Shown<OrderSummaryPage>();
             await Shop.PayAsync(phone, summary);
 
             var terms = await phone.Shown<TermsPage>();
-            await phone.Ui(() => Shop.TapOn(terms, "Accept"));
+            await phone.Ui(() => terms.TapText("Accept"));
             await Shop.EnterCodeAsync(phone, "1234");
 
             await phone.Shown<OrderDetailsPage>();
@@ -633,12 +634,12 @@ namespace Fenlerel.Tests.App
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
-            await phone.Ui(() => Shop.TapOn(menu, "Instant Pay"));
+            await phone.Ui(() => menu.TapText("Instant Pay"));
             var instant = await phone.Shown<InstantPayPage>();
 
             await phone.Ui(() => instant.Find<Entry>().Text = amount);
 
-            Assert.Null(await phone.Ui(() => Shop.Seen(instant).OfType<Button>().FirstOrDefault(b => Shop.Visible(b) && b.Text?.StartsWith("Checkout") == true)));
+            Assert.Null(await phone.Ui(() => instant.Elements().OfType<Button>().FirstOrDefault(b => Screen.Visible(b) && b.Text?.StartsWith("Checkout") == true)));
         }
     }
 }
