@@ -1,3 +1,4 @@
+// Part of the host program that stands in for the phone: its touch screen, what a user sees and taps on a page.
 using System;
 using System.Collections.Generic;
 using System.Linq;
