@@ -109,6 +109,8 @@ namespace Fenlerel.Tests.App
         /// </summary>
         public async Task SignUpAsync(string email = "ann@example.com", string password = "secret1")
         {
+            // The start restores the session first, and the service takes one call at a time.
+            await WaitFor(() => !((Fenlerel.Mobile.v2.Services.AuthenticationService)Resolve<IAuthenticationService>()).IsBusy, "the session restored");
             var signedUp = await UiAsync(() => Resolve<IAuthenticationService>().SignupAsync(new MobileRequestModels.RegisterRequest
             {
                 firstname = "Ann", email = email, password = password, phone = "07700900123", terms = true
