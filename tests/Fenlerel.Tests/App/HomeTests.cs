@@ -558,7 +558,7 @@ namespace Fenlerel.Tests.App
 
         /// <summary>The row's context action, as a long press (or swipe) then a tap on it does.</summary>
         static void ToggleFavourite(Page home, string name) =>
-            ((IMenuItemController)((ViewCell)VenueCell(home, name)).ContextActions[0]).Activate();
+            ((ViewCell)VenueCell(home, name)).ContextActions[0].Tap();
 
         /// <summary>Types in the map's place search (focused, as a tap on it does) and taps the first place found.</summary>
         static async Task SearchPlaceAsync(Phone phone, Page home, string text)

@@ -338,7 +338,7 @@ namespace Fenlerel.Tests.App
         /// Swipes the row showing this text and taps its context action.
         /// </summary>
         public static void SwipeAction(Element root, string rowText, string action) =>
-            ((IMenuItemController)OptionRow(root, rowText).ContextActions.Single(m => m.Text == action)).Activate();
+            OptionRow(root, rowText).ContextActions.Single(m => m.Text == action).Tap();
 
         /// <summary>
         /// A signed-up customer with security code 1234 and a Visa card ending 1111.
