@@ -73,10 +73,18 @@ namespace Fenlerel.Tests.App
                 if (value != null && !Equals(value, false))
                     return value;
                 if (DateTime.UtcNow > until)
-                    throw new TimeoutException("Waited for " + what);
+                    throw new TimeoutException("Waited for " + what + "; " + await Ui(Describe));
                 await Task.Delay(50);
             }
         }
+
+        /// <summary>
+        /// What the phone shows now, for a wait that timed out: the page, the popups and the last dialogs.
+        /// </summary>
+        string Describe() =>
+            ("shown " + Start.Platform.ShownPage?.GetType().Name
+            + ", popups [" + string.Join(", ", PopupNavigation.Instance.PopupStack.Select(p => p.GetType().Name + " " + string.Join("/", p.Elements().OfType<Label>().Where(Screen.Visible).Select(l => l.Text)))) + "]"
+            + ", dialogs [" + string.Join(", ", UserDialogs.Shown.TakeLast(3).Select(d => d.Kind + " " + d.Title + ": " + d.Message)) + "]").Replace('\n', ' ');
 
         /// <summary>
         /// Waits until the page shown is of type TPage.
