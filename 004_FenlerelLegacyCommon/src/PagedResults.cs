@@ -28,9 +28,9 @@ namespace Fenlerel.Legacy.Common
             PageNumber = pageNumber;
             PageSize = pageSize;
             TotalNumberOfRecords = totalNumberOfRecords;
-            // Integer division truncates, so a partial last page is not counted: 12 records at
-            // size 5 give 2 pages, not 3. A PageSize of zero throws DivideByZeroException.
-            TotalNumberOfPages = totalNumberOfRecords / PageSize;
+            // Rounds up, so a partial last page counts: 12 records at size 5 give 3 pages.
+            // A PageSize of zero throws DivideByZeroException.
+            TotalNumberOfPages = (totalNumberOfRecords + PageSize - 1) / PageSize;
             Results = results;
         }
 

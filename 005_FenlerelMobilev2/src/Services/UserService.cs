@@ -342,12 +342,12 @@ namespace Fenlerel.Mobile.v2.Services
 
                     if (result)
                     {
-                        await dialogs.AlertAsync("Delete Account", "Your account has been sucessfully deleted!");
+                        await dialogs.AlertAsync("Your account has been sucessfully deleted!", "Delete Account");
                         return true;
                     }
                     else
                     {
-                        await dialogs.AlertAsync("Could not delete account!", messages.Count > 0 ? messages[0].text : "Unknown error");
+                        await dialogs.AlertAsync(messages.Count > 0 ? messages[0].text : "Unknown error", "Could not delete account!");
                     }
                 }
             }

@@ -34,10 +34,10 @@ namespace Fenlerel.Mobile.v2.ViewModels
             this.merchantService = merchantService;
             this.messenger = messenger;
             this.dialogs = dialogs;
-            // Starts empty and false, so these values are not loaded from merchantService when the
-            // screen opens.
+            // The port starts empty (merchantService does not keep one); the toggle starts from the
+            // stored value.
             PrinterPort = new NC<string>("");
-            PrintOnAcceptToggle = new NC<bool>(false);
+            PrintOnAcceptToggle = new NC<bool>(merchantService.PrintOnAccept);
             PrintOnAcceptToggle.Changed += PrintOnAcceptToggleChanged;
             PrinterPort.Changed += PrinterPortChanged;
             NavBarBackButtonVisible = false;

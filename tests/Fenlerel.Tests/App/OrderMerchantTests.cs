@@ -401,6 +401,8 @@ namespace Fenlerel.Tests.App
             Assert.True(phone.Resolve<IMerchantService>().PrintOnAccept);
             await phone.RestartAsync();
             Assert.True(phone.Resolve<IMerchantService>().PrintOnAccept);
+            var reopened = await EnterMerchantModeAsync(phone);
+            Assert.True(await phone.Ui(() => reopened.Find<Switch>().IsToggled));
         }
 
         static Task<bool> LogInMerchantAsync(Phone phone) =>

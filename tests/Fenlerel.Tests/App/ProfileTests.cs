@@ -374,7 +374,7 @@ namespace Fenlerel.Tests.App
 
             var account = await phone.Shown<AccountPage>();
             await phone.WaitFor(() => account.FindText("Log In"), "the signed-out hub");
-            Assert.Contains(UserDialogs.Shown, d => d.Kind == UserDialogs.DialogKind.Alert && (d.Title + d.Message).Contains("deleted!"));
+            Assert.Contains(UserDialogs.Shown, d => d.Kind == UserDialogs.DialogKind.Alert && d.Title == "Delete Account" && d.Message == "Your account has been sucessfully deleted!");
             lock (phone.Store)
                 Assert.Empty(phone.Store.Customers);
             var login = await AccountSteps.OpenLogInAsync(phone, account, "ann@example.com", "secret1");

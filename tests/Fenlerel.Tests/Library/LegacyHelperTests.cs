@@ -48,14 +48,16 @@ namespace Fenlerel.Tests.Library
             Assert.Equal(expected, GuidEx.IsGuid(value));
         }
 
-        [Fact]
-        public void Job74_PagedResults_CountsWholePagesOfDefaultSize()
+        [Theory]
+        [InlineData(12, 3)]
+        [InlineData(10, 2)]
+        [InlineData(0, 0)]
+        public void Job74_PagedResults_CountsAPartialLastPage(int records, int pages)
         {
             var paged = new Paged();
-            var results = new PagedResults<int>(paged.PageNumber, paged.PageSize, 12, new[] { 1, 2, 3, 4, 5 });
+            var results = new PagedResults<int>(paged.PageNumber, paged.PageSize, records, new[] { 1, 2, 3, 4, 5 });
 
-            // Documented: integer division, so 12 records at size 5 give 2 pages.
-            Assert.Equal(2, results.TotalNumberOfPages);
+            Assert.Equal(pages, results.TotalNumberOfPages);
         }
 
         [Fact]
