@@ -821,6 +821,9 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 // Release happens only in the branch that acquired the slot; an exception thrown
                 // by the filter pass would skip it and keep later calls in the dirty-flag branch.
                 filterSemaphore.Release();
+                // A request marked after the pass's last check would otherwise be lost.
+                if (filterDirty && originalVenuesList != null)
+                    await ApplySearchAndFilter();
             }
             else
             {

@@ -166,8 +166,11 @@ namespace Fenlerel.Tests.App
             var settings = await SettingsAsync(phone);
 
             await phone.Ui(() => settings.TapText("Introduction"));
+            var tutorial = await phone.Shown<TutorialPage>();
+            await phone.Ui(() => tutorial.TapText("Skip"));
 
-            await phone.Shown<TutorialPage>();
+            var home = await phone.Shown<HomePage>();
+            await phone.WaitFor(() => home.Elements().OfType<VenueViewCell>().Count() == 3, "the venues on the new Home");
         }
 
         [Fact]
@@ -330,8 +333,7 @@ namespace Fenlerel.Tests.App
 
         static async Task<SettingsPage> SettingsAsync(Phone phone)
         {
-            await phone.ShowTabsAsync();
-            var home = await phone.Shown<HomePage>();
+            var home = await HomeAsync(phone);
             await phone.Ui(() => NavButton(home, "icon_settings").Tap());
             return await phone.Shown<SettingsPage>();
         }
