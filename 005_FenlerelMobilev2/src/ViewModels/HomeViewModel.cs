@@ -823,7 +823,9 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 filterSemaphore.Release();
                 // A request marked after the pass's last check would otherwise be lost.
                 if (filterDirty && originalVenuesList != null)
+                {
                     await ApplySearchAndFilter();
+                }
             }
             else
             {
