@@ -143,14 +143,16 @@ namespace Fenlerel.Mobile.v2.ViewModels {
 			navBarSearchMessage = messenger.Subscribe<NavBarSearchMessage>(OnNavBarSearchMessage);
 			// Reload only when the menu changed and nothing else is loading. Otherwise reapply
 			// schedules and cart quantities locally, because the cart may have changed on another
-			// page, and refresh schedules in the background.
+			// page, and refresh schedules in the background unless the menu is loading: GetMenu
+			// refreshes them itself before it shows the menu.
 			if (menuDirty && !updatingSchedules && !LoadingMenu.Value)
 				MvxTaskCreate(GetMenu());
 			else {
 				if (CheckSchedules())
 					UpdateLiveMenuList();
 				UpdateAllProductListItems();
-				MvxTaskCreate(RefreshSchedules());
+				if (!LoadingMenu.Value)
+					MvxTaskCreate(RefreshSchedules());
 			}
 			base.ViewAppearing();
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Navigation;
@@ -85,6 +86,37 @@ namespace Fenlerel.Tests.App
             {
                 Assert.Null(await phone.Ui(() => menu.FindText("Snacks")));
             }
+        }
+
+        [Fact]
+        public async Task Job36_MenuFromASlowServerShowsWithItsSchedulesApplied()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            Shop.ScheduleMenu(phone, Shop.SnacksMenu, "V");
+            var home = await phone.Shown<HomePage>();
+            await phone.WaitFor(() => home.FindText(Shop.OldCrown), "the venue on Home");
+            var (venue, terminals) = await phone.UiAsync(async () =>
+            {
+                var found = (await phone.Resolve<IVenueService>().GetVenues(52.4862, -1.8904)).Single(v => v.Name == Shop.OldCrown);
+                return (found, (await phone.Resolve<ICartService>().GetTerminals(found.Id.ToString())).Where(t => t.Name == "Main Bar").ToList());
+            });
+            // The server holds every answer until the page is shown, so the page appears while its menu is loading.
+            var held = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var server = Task.Run(() => { lock (phone.Store) { held.Set(); release.Wait(); } });
+            held.Wait();
+            var navigated = phone.UiAsync(() => phone.Resolve<IMvxNavigationService>().Navigate<TerminalViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel { Venue = venue, Terminals = terminals }));
+            var menu = await phone.Shown<TerminalPage>();
+            bool? snacksClosedWhenShown = null;
+            await phone.Ui(() => menu.ViewModel.LoadingMenu.Changed += (s, e) => snacksClosedWhenShown ??= menu.ViewModel.MenuList.Value.FirstOrDefault(g => g.Name == "Snacks")?.IsClosed);
+
+            release.Set();
+            await server;
+            await navigated;
+
+            await phone.WaitFor(() => !menu.ViewModel.LoadingMenu.Value, "the menu");
+            Assert.True(snacksClosedWhenShown);
         }
 
         [Fact]
