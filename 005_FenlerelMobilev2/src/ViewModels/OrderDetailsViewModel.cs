@@ -194,10 +194,11 @@ namespace Fenlerel.Mobile.v2.ViewModels
 		public async Task OnReorder()
 		{
 			// The timer stays off during reorder so a refresh cannot replace Order while it is
-			// being copied into the cart.
+			// being copied into the cart, and comes back on only if this page is still shown: a
+			// re-order that opens the menu and summary has hidden it.
 			refreshTimer.Enabled = false;
 			await Reorder(Order.Value);
-			refreshTimer.Enabled = true;
+			refreshTimer.Enabled = ViewModelVisible;
 		}
 
 		/// <summary>

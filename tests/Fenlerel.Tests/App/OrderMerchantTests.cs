@@ -208,6 +208,9 @@ namespace Fenlerel.Tests.App
             Assert.Equal("Home", await phone.Ui(() => ((TabbedPage)Application.Current.MainPage).CurrentPage.Title));
             await phone.WaitFor(() => summary.FindText("2 x Lemonade") != null && summary.FindText("1 x Chunky Chips") != null, "the items");
             Assert.NotNull(await phone.Ui(() => summary.FindText("£7.50")));
+            // The details page, left behind on My Orders, stops refreshing once the re-order is done.
+            await phone.WaitFor(() => !UserDialogs.IsLoading, "the re-order done");
+            Assert.False(await phone.Ui(() => RefreshTimer(page.ViewModel).Enabled));
         }
 
         [Theory]
@@ -457,7 +460,10 @@ namespace Fenlerel.Tests.App
         /// The page's 30-second refresh timer made to tick every 100 ms.
         /// </summary>
         static void ShortenTimer(object viewModel) =>
-            ((System.Timers.Timer)viewModel.GetType().GetField("refreshTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(viewModel)).Interval = 100;
+            RefreshTimer(viewModel).Interval = 100;
+
+        static System.Timers.Timer RefreshTimer(object viewModel) =>
+            (System.Timers.Timer)viewModel.GetType().GetField("refreshTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(viewModel);
 
         static Task TapRow<TCell>(Phone phone, Page page, Func<TCell, bool> match = null) where TCell : Cell =>
             phone.WaitFor(() =>
