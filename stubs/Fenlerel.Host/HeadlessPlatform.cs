@@ -92,6 +92,15 @@ namespace Fenlerel.Host
             QueueRefresh();
         }
 
+        /// <summary>
+        /// Takes the application off the screen, as closing the app on a phone does: the page shown is sent Disappearing.
+        /// </summary>
+        public void Detach()
+        {
+            application = null;
+            Refresh();
+        }
+
         void QueueRefresh()
         {
             if (refreshQueued)
@@ -107,7 +116,7 @@ namespace Fenlerel.Host
         void Refresh()
         {
             refreshQueued = false;
-            var main = application.MainPage;
+            var main = application?.MainPage;
             Watch(main);
             if (main != shownMain)
             {

@@ -129,6 +129,8 @@ namespace Fenlerel.Tests.App
 
         public async ValueTask DisposeAsync()
         {
+            // The app is closed before its server stops, so none of its timers runs on into the next test's server.
+            await Ui(() => Start.Platform.Detach());
             await Api.StopAsync();
             await Api.DisposeAsync();
         }
