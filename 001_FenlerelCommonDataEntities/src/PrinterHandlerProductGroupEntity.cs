@@ -8,7 +8,7 @@ namespace Fenlerel.Common.DataEntities
     /// </summary>
     public class PrinterHandlerProductGroupEntity
     {
-        public PrinterHandlerProductGroupEntity() { PrinterHandlerProductGroupEntityID =new Guid(); }
+        public PrinterHandlerProductGroupEntity() { PrinterHandlerProductGroupEntityID =Guid.NewGuid(); }
 
         public Guid PrinterHandlerProductGroupEntityID { get; set; }
         public Guid PrinterHandlerEntityID { get; set; }

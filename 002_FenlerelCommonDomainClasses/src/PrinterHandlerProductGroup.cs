@@ -6,9 +6,7 @@ namespace Fenlerel.Common.DomainClasses
     {
         public PrinterHandlerProductGroup()
         {
-            // new Guid() is Guid.Empty, not a random value, so every instance starts with the same
-            // key until it is assigned.
-            PrinterHandlerProductGroupEntityID = new Guid();
+            PrinterHandlerProductGroupEntityID = Guid.NewGuid();
         }
         public Guid PrinterHandlerProductGroupEntityID { get; set; }
         public Guid PrinterHandlerEntityID { get; set; }

@@ -29,7 +29,7 @@ namespace Fenlerel.Common.DomainClasses.Mobile
         {
         }
 
-        public Int32 success { get; set; }
+        public Int32 success { get => Success; set => Success = value; }
 
         /// <summary>
         /// The key of the newly added address.

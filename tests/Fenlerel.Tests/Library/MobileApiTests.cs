@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using Fenlerel.Legacy.MobileApi.ApiHelpers;
@@ -32,6 +33,32 @@ namespace Fenlerel.Tests.Library
             var error = JsonConvert.DeserializeObject<ERROR_Response>(json);
 
             Assert.Equal("Card declined", Assert.Single(error.response.messages).text);
+        }
+
+        [Fact]
+        public void Replies_SendTheSuccessCodeTheyWereBuiltWith()
+        {
+            // The app reads "success" through BaseResponse; a reply's own success property must not hide it.
+            Assert.Equal(-1, JsonConvert.DeserializeObject<BaseResponse>(JsonConvert.SerializeObject(new ERROR_Response("No such card").response)).Success);
+            Assert.Equal(-1, JsonConvert.DeserializeObject<BaseResponse>(JsonConvert.SerializeObject(new ORDER_Response(-1))).Success);
+            Assert.Equal(1, JsonConvert.DeserializeObject<BaseResponse>(JsonConvert.SerializeObject(new CookieResponse())).Success);
+        }
+
+        [Fact]
+        public void LoginRequest_ReadsDotDecimalCoordinatesInAnyLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var request = new LOGIN_Request("a@b.c", "pw", "52.4862", "-1.8904", null, null, "A");
+
+                Assert.Equal((52.4862f, -1.8904f), (request.lat, request.@long));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
         }
 
 
-        public Int32 success { get; set; }
+        public Int32 success { get => Success; set => Success = value; }
 
         public List<Message> messages { get; set; }
     }
@@ -226,7 +226,7 @@ namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
             messages.Add(new Message { display_method = "A", text = ErrorMessage, type = "E" });
         }
 
-        public Int32 success { get; set; }
+        public Int32 success { get => Success; set => Success = value; }
 
         public List<Message> messages { get; set; }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
 {
@@ -29,10 +30,9 @@ namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
         {
             email = p_email;
             password = p_password;
-            // float.Parse uses the current culture, so "51,5" and "51.5" parse differently
-            // depending on the server locale. Text that is not a number throws FormatException.
-            lat = string.IsNullOrEmpty(p_lat) ? 0 : float.Parse(p_lat);
-            @long = string.IsNullOrEmpty(p_long) ? 0 : float.Parse(p_long);
+            // Dot decimals whatever the server locale. Text that is not a number throws FormatException.
+            lat = string.IsNullOrEmpty(p_lat) ? 0 : float.Parse(p_lat, CultureInfo.InvariantCulture);
+            @long = string.IsNullOrEmpty(p_long) ? 0 : float.Parse(p_long, CultureInfo.InvariantCulture);
             DeviceIP = p_ip;
             DeviceToken = p_DeviceToken;
             client_type = p_client_type;

@@ -6,14 +6,14 @@ namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
     }
 
     /// <summary>
-    /// success here is its own property alongside BaseResponse. Check which one the client reads.
+    /// success here reads and writes BaseResponse's Success, the one JSON "success" field.
     /// </summary>
     public class ORDER_Response : BaseResponse
     {
         public ORDER_Response() { }
         public ORDER_Response(int Success): base(Success) { }
 
-        public int success { get; set; }
+        public int success { get => Success; set => Success = value; }
         public string order_details_text { get; set; }
         public string order_ref { get; set; }
         public string order_confirmation_text { get; set; }

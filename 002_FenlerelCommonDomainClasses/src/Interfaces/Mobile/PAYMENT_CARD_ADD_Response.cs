@@ -17,10 +17,10 @@ namespace Fenlerel.Common.DomainClasses.Interfaces.Mobile
         public PAYMENT_CARD_ADD_Response_Response() { }
         public PAYMENT_CARD_ADD_Response_Response(int Success) : base(Success) { }
 
-        public int success { get; set; }
-        public string language { get; set; }
-        public string locale { get; set; }
-        public string text_localisation { get; set; }
+        public int success { get => Success; set => Success = value; }
+        public string language { get => Language; set => Language = value; }
+        public string locale { get => Locale; set => Locale = value; }
+        public string text_localisation { get => TextLocalisation; set => TextLocalisation = value; }
         public int set_pin { get; set; }
         public Guid PaymentCardsEntityID { get; set; }
         public List<Message> messages { get; set; }
