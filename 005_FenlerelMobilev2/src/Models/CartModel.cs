@@ -413,8 +413,6 @@ namespace Fenlerel.Mobile.v2.Models
 
         public bool IsDeliveryServiceAvailable(OrderDelivery service)
         {
-            // RoomService has no case, so it is always reported unavailable here even when
-            // ChooseDefaultDeliveryService picks it.
             switch (service)
             {
                 case OrderDelivery.TakeAway:
@@ -427,6 +425,8 @@ namespace Fenlerel.Mobile.v2.Models
                     return Terminal.SeatDelivery;
                 case OrderDelivery.RoomDelivery:
                     return Terminal.Delivery;
+                case OrderDelivery.RoomService:
+                    return Terminal.RoomService;
             }
 
             return false;

@@ -141,73 +141,76 @@ namespace Fenlerel.Mobile.v2.Services
             }
             gettingVenues = true;
 
-            // Categories are fetched before the venue request; its result is not used here.
-            await cartService.GetCategories(false);
-
-            var watch = Stopwatch.StartNew();
-            (var venues, var messages) = await SendRequestAsync<VenueResponse[]>(EndPointHelper.GenerateGetVenuesHomeEndPoint(latitiude, longitude, categoryID), HttpMethod.Get);
-            watch.Stop();
-			if (venues != null)
+            try
             {
-                log.Trace("GetVenues: received {0} entries", venues.Length);
-                
-                var analyticsParams = new Dictionary<string, string>()
+                // Categories are fetched before the venue request; its result is not used here.
+                await cartService.GetCategories(false);
+
+                var watch = Stopwatch.StartNew();
+                (var venues, var messages) = await SendRequestAsync<VenueResponse[]>(EndPointHelper.GenerateGetVenuesHomeEndPoint(latitiude, longitude, categoryID), HttpMethod.Get);
+                watch.Stop();
+				if (venues != null)
                 {
-                    { IAnalyticsService.paramNumber, venues.Length.ToString() },
-                    { IAnalyticsService.paramTime, watch.ElapsedMilliseconds.ToString() }
-                };
-                analyticsService.LogEvent(IAnalyticsService.getVenuesSuccess, analyticsParams);
+                    log.Trace("GetVenues: received {0} entries", venues.Length);
                 
-                // Cleanup results
-                foreach (var venue in venues)
-                {
-                    // Missing images become a placeholder resource name so views never bind a null
-                    // image.
-                    if (venue.ThumbnailImage == null)
+                    var analyticsParams = new Dictionary<string, string>()
                     {
-                        venue.ThumbnailImage = "icon_placeholder";
+                        { IAnalyticsService.paramNumber, venues.Length.ToString() },
+                        { IAnalyticsService.paramTime, watch.ElapsedMilliseconds.ToString() }
+                    };
+                    analyticsService.LogEvent(IAnalyticsService.getVenuesSuccess, analyticsParams);
+                
+                    // Cleanup results
+                    foreach (var venue in venues)
+                    {
+                        // Missing images become a placeholder resource name so views never bind a null
+                        // image.
+                        if (venue.ThumbnailImage == null)
+                        {
+                            venue.ThumbnailImage = "icon_placeholder";
+                        }
+                        if (venue.Image == null)
+                        {
+                            venue.Image = "icon_placeholder";
+                        }
                     }
-                    if (venue.Image == null)
+
+                    foreach (var venue in venues)
                     {
-                        venue.Image = "icon_placeholder";
+                        // Description is converted from HTML to plain text in place, so calling this
+                        // on an already converted venue converts again.
+                        venue.Description = venue.Description.HtmlToText();
+                        FixupVenueTerminals(venue);
                     }
                 }
 
-                foreach (var venue in venues)
+				// An empty but non-null array counts as failure: the cache keeps its previous contents
+				// and the failed event is also logged after the success event.
+				if (venues != null && venues.Count() > 0)
                 {
-                    // Description is converted from HTML to plain text in place, so calling this
-                    // on an already converted venue converts again.
-                    venue.Description = venue.Description.HtmlToText();
-                    FixupVenueTerminals(venue);
+                    venueCache = venues;
                 }
-            }
-
-            // The guard is cleared only on this path; an exception from the requests above leaves
-            // it set and every later call returns the cache.
-            gettingVenues = false;
-
-			// An empty but non-null array counts as failure: the cache keeps its previous contents
-			// and the failed event is also logged after the success event.
-			if (venues != null && venues.Count() > 0)
-            {
-                venueCache = venues;
-            }
-            else
-            {
-                // The first server message is the reported error; without one a fixed text is
-                // sent.
-                var failReason = messages != null && messages.Count > 0 ? messages[0].text : "GetVenues failed, unknown reason";
-                var analyticsParams = new Dictionary<string, string>()
+                else
                 {
-                    { IAnalyticsService.paramError, failReason },
-                    { IAnalyticsService.paramTime, watch.ElapsedMilliseconds.ToString() }
-                };
-                analyticsService.LogEvent(IAnalyticsService.getVenuesFailed, analyticsParams);
+                    // The first server message is the reported error; without one a fixed text is
+                    // sent.
+                    var failReason = messages != null && messages.Count > 0 ? messages[0].text : "GetVenues failed, unknown reason";
+                    var analyticsParams = new Dictionary<string, string>()
+                    {
+                        { IAnalyticsService.paramError, failReason },
+                        { IAnalyticsService.paramTime, watch.ElapsedMilliseconds.ToString() }
+                    };
+                    analyticsService.LogEvent(IAnalyticsService.getVenuesFailed, analyticsParams);
 
-                return venueCache;
+                    return venueCache;
+                }
+
+				return venues;
             }
-
-			return venues;
+            finally
+            {
+                gettingVenues = false;
+            }
         }
         /// <summary>
         /// Links each terminal to its schedule instances by TerminalEntityID and each instance to

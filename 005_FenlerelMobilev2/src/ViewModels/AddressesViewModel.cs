@@ -70,15 +70,20 @@ namespace Fenlerel.Mobile.v2.ViewModels
             }
             retreivingAddresses = true;
 
-            var addresses = await userService.GetAddresses();
-            // If the fetch returns null, the current list is kept rather than cleared.
-            if (addresses != null)
+            try
             {
-                // All existing items are swapped for the fetched ones in a single range change.
-                AddressList.ReplaceRange(addresses, 0, AddressList.Count);
+                var addresses = await userService.GetAddresses();
+                // If the fetch returns null, the current list is kept rather than cleared.
+                if (addresses != null)
+                {
+                    // All existing items are swapped for the fetched ones in a single range change.
+                    AddressList.ReplaceRange(addresses, 0, AddressList.Count);
+                }
             }
-
-            retreivingAddresses = false;
+            finally
+            {
+                retreivingAddresses = false;
+            }
         }
 
         public void OnAddAddress()

@@ -49,9 +49,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             var responses = await cartService.GetCategories(false);
             responses = await cartService.UpdateAndFilterCategories(responses, venueService.VenueCache);
 
-            // ConvertAll runs before the null check below, so a null response throws here rather
-            // than being skipped.
-            var categories = responses.ConvertAll(item =>
+            var categories = responses?.ConvertAll(item =>
             {
                 return new CategorySelectionViewModel(item, categoryFilter == null || categoryFilter.Contains(item.CategoryEntityID));
             });

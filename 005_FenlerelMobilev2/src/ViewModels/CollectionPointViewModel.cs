@@ -133,17 +133,21 @@ namespace Fenlerel.Mobile.v2.ViewModels
             {
                 return;
             }
-            // The flag is reset only on success; if a schedule refresh throws, it stays set and
-            // later refreshes and timer updates are skipped.
             refreshingTerminalSchedules = true;
             
-            foreach (var terminal in sourceTerminals)
+            try
             {
-                await cartService.RefreshTerminalScheduleInstances(terminal);
-            }
+                foreach (var terminal in sourceTerminals)
+                {
+                    await cartService.RefreshTerminalScheduleInstances(terminal);
+                }
 
-            UpdateTerminalAvailability();
-            refreshingTerminalSchedules = false;
+                UpdateTerminalAvailability();
+            }
+            finally
+            {
+                refreshingTerminalSchedules = false;
+            }
         }
 
         private void UpdateTerminalAvailability()

@@ -242,8 +242,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 // Quantity groups are trimmed by reducing quantities. They are never disabled.
                 if (pvg.OptionQuantities)
                 {
-                    //If we are over the max we have to reduce one or more options
-                    int reduceByAmount = numberSelected - maximumSelected;
+                    //If we are over the max we have to reduce one or more options; -1 means no max
+                    int reduceByAmount = maximumSelected == -1 ? 0 : numberSelected - maximumSelected;
 
                     //Always reduce the last one we selected first, if there is no last one don't worry this will be taken care later on
                     if (lastOptionSelected != null && reduceByAmount > 0)

@@ -64,7 +64,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         public async Task GetEvents()
         {
             IList<EventResponse> events = await cartService.GetEvents(Venue.Value.Id.ToString());
-            // A null result from the service passes through unchanged.
+            // A null result from the service comes back as an empty list.
             IList<EventResponse> validEvents =  ValidateEvents(events);
           
             Events.Value = new ObservableRangeCollection<EventResponse>(validEvents);
@@ -76,7 +76,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             if (events == null)
             {
-                return events;
+                return new List<EventResponse>();
             }
 
             // Walks backwards because items are removed in place, which changes the list the

@@ -233,10 +233,18 @@ namespace Fenlerel.Mobile.v2.ViewModels
             get => updateTimer.Interval;
             set => updateTimer.Interval = value;
         }
+        /// <summary>
+        /// The timer runs only while the page is shown; a running timer would keep a closed page's
+        /// view model alive.
+        /// </summary>
         public bool EnableUpdateTimer
         {
-            get => updateTimer.Enabled;
-            set => updateTimer.Enabled = value;
+            get => updateTimerEnabled;
+            set
+            {
+                updateTimerEnabled = value;
+                updateTimer.Enabled = value && ViewModelVisible;
+            }
         }
 
 
@@ -252,6 +260,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         // Update Timer
         private Timer updateTimer;
+        private bool updateTimerEnabled;
 
         #endregion
 
@@ -277,7 +286,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             NavBarHelpButtonVisible = false;
 
             // The timer is created disabled and needs an interval before it is enabled. AutoReset
-            // makes it fire repeatedly until EnableUpdateTimer is set false.
+            // makes it fire repeatedly until EnableUpdateTimer is set false or the page is hidden.
             updateTimer = new Timer();
             updateTimer.Enabled = false;
             updateTimer.AutoReset = true;
@@ -334,6 +343,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         public override void ViewAppearing()
         {
             ViewModelVisible = true;
+            updateTimer.Enabled = updateTimerEnabled;
 
             // The logout listener exists only while the page is on screen. It is dropped again in
             // ViewDisappearing.
@@ -346,6 +356,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         public override void ViewDisappearing()
         {
             ViewModelVisible = false;
+            updateTimer.Enabled = false;
 
             if (authenticationMessageSubscription != null)
             {

@@ -661,10 +661,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
             finally
             {
                 IsFindingVenues.Value = false;
+                gettingVenues = false;
             }
-            // Outside the finally block, so an exception from either service call leaves
-            // gettingVenues set and blocks later fetches and timer updates.
-            gettingVenues = false;
         }
 
         /// <summary>

@@ -88,27 +88,30 @@ namespace Fenlerel.Mobile.v2.ViewModels
         
         public async Task GetOrders()
         {
-            // If GerOrders throws, this flag is never reset to false, so the refresh indicator can
-            // stay on.
             IsRefreshingOrders.Value = true;
 
-            var orders = await merchantService.GerOrders();
+            try
+            {
+                var orders = await merchantService.GerOrders();
 
-            // Orders whose status is none of 1, 2 or 3 are dropped from every group. Each group is
-            // sorted oldest first by Date.
-            newOrders.ReplaceRange(orders
-                .Where(item => item.Status == 1 /*Placed*/)
-                .OrderBy(item => item.Date));
-            preparingOrders.ReplaceRange(orders
-                .Where(item => item.Status == 2 /*Accepted*/)
-                .OrderBy(item => item.Date));
-            readyOrders.ReplaceRange(orders
-                .Where(item => item.Status == 3 /*Done*/)
-                .OrderBy(item => item.Date));
+                // Orders whose status is none of 1, 2 or 3 are dropped from every group. Each group is
+                // sorted oldest first by Date.
+                newOrders.ReplaceRange(orders
+                    .Where(item => item.Status == 1 /*Placed*/)
+                    .OrderBy(item => item.Date));
+                preparingOrders.ReplaceRange(orders
+                    .Where(item => item.Status == 2 /*Accepted*/)
+                    .OrderBy(item => item.Date));
+                readyOrders.ReplaceRange(orders
+                    .Where(item => item.Status == 3 /*Done*/)
+                    .OrderBy(item => item.Date));
 
-            IsRefreshingOrders.Value = false;
-
-            Log.Trace($"Found {orders.Count} orders");
+                Log.Trace($"Found {orders.Count} orders");
+            }
+            finally
+            {
+                IsRefreshingOrders.Value = false;
+            }
         }
         
         /// <summary>

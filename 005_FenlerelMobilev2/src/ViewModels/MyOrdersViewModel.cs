@@ -159,59 +159,62 @@ namespace Fenlerel.Mobile.v2.ViewModels
             // and set without a lock.
             if (refreshingOrders) return;
             refreshingOrders = true;
-            List<OrderViewModel> items;
-            // A signed-out user gets empty groups, clearing any orders left from an earlier
-            // session.
-            if (authenticationService.IsLoggedIn)
+            try
             {
-                items = await cartService.GetOrders();
+                List<OrderViewModel> items;
+                // A signed-out user gets empty groups, clearing any orders left from an earlier
+                // session.
+                if (authenticationService.IsLoggedIn)
+                {
+                    items = await cartService.GetOrders();
+                }
+                else
+                {
+                    items = new List<OrderViewModel>();
+                }
+
+
+                // -> Tickets
+                // Pending
+                var ticketPendingOrders = items
+                    .Where(item => item.DeliveryType == Common.DomainClasses.OrderDelivery.Ticket.ToString() &&
+                    item.Status != Common.DomainClasses.OrderState.Rejected &&
+                    item.Status != Common.DomainClasses.OrderState.TimedOut)
+                    .OrderByDescending(item => item.Date);
+
+                // The exact complement of the ticket filter, so every order lands in one of the two
+                // sequences.
+                var normalPendingAndCompletedOrders = items
+                    .Where(item => item.DeliveryType != Common.DomainClasses.OrderDelivery.Ticket.ToString() ||
+                    item.Status == Common.DomainClasses.OrderState.Rejected ||
+                    item.Status == Common.DomainClasses.OrderState.TimedOut)
+                    .OrderByDescending(item => item.Date);
+
+                ticketOrders.ReplaceRange(ticketPendingOrders, 0, ticketOrders.Count);
+
+                // States not listed in any of the three filters below, for example any other
+                // OrderState value, appear in no group.
+                var pending = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Received ||
+                    item.Status == Common.DomainClasses.OrderState.Preparing ||
+                    item.Status == Common.DomainClasses.OrderState.ReadyForCollection);
+
+                pendingOrders.ReplaceRange(pending, 0, pendingOrders.Count);
+
+                var completed = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Collected ||
+                    item.Status == Common.DomainClasses.OrderState.PaymentFailed);
+
+                completedOrders.ReplaceRange(completed, 0, completedOrders.Count);
+
+                var rejected = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Rejected ||
+                    item.Status == Common.DomainClasses.OrderState.TimedOut);
+
+                rejectedOrders.ReplaceRange(rejected, 0, rejectedOrders.Count);
             }
-            else
+            finally
             {
-                items = new List<OrderViewModel>();
+                IsRefreshingOrders.Value = false;
+                refreshingOrders = false;
             }
-
-
-            // -> Tickets
-            // Pending
-            var ticketPendingOrders = items
-                .Where(item => item.DeliveryType == Common.DomainClasses.OrderDelivery.Ticket.ToString() &&
-                item.Status != Common.DomainClasses.OrderState.Rejected &&
-                item.Status != Common.DomainClasses.OrderState.TimedOut)
-                .OrderByDescending(item => item.Date);
-
-            // The exact complement of the ticket filter, so every order lands in one of the two
-            // sequences.
-            var normalPendingAndCompletedOrders = items
-                .Where(item => item.DeliveryType != Common.DomainClasses.OrderDelivery.Ticket.ToString() ||
-                item.Status == Common.DomainClasses.OrderState.Rejected ||
-                item.Status == Common.DomainClasses.OrderState.TimedOut)
-                .OrderByDescending(item => item.Date);
-
-            ticketOrders.ReplaceRange(ticketPendingOrders, 0, ticketOrders.Count);
-
-            // States not listed in any of the three filters below, for example any other
-            // OrderState value, appear in no group.
-            var pending = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Received ||
-                item.Status == Common.DomainClasses.OrderState.Preparing ||
-                item.Status == Common.DomainClasses.OrderState.ReadyForCollection);
-
-            pendingOrders.ReplaceRange(pending, 0, pendingOrders.Count);
-
-            var completed = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Collected ||
-                item.Status == Common.DomainClasses.OrderState.PaymentFailed);
-
-            completedOrders.ReplaceRange(completed, 0, completedOrders.Count);
-
-            var rejected = normalPendingAndCompletedOrders.Where(item => item.Status == Common.DomainClasses.OrderState.Rejected ||
-                item.Status == Common.DomainClasses.OrderState.TimedOut);
-
-            rejectedOrders.ReplaceRange(rejected, 0, rejectedOrders.Count);
-
-            // If GetOrders throws, these lines are skipped and refreshingOrders stays true, so
-            // every later refresh returns early.
-            IsRefreshingOrders.Value = false;
-            refreshingOrders = false;
         }
 
         public async Task OnDeleteOrder(OrderViewModel order)

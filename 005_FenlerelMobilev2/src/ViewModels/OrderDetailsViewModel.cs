@@ -164,27 +164,32 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
 			refreshingOrders = true;
 
-			var orderModel = await cartService.GetOrder(orderId);
-
-			// A null result keeps the last order on screen.
-			if (orderModel != null)
+			try
 			{
-				// Setting Order raises OrderChanged, so location text is updated before the
-				// thank-you text and codes.
-				Order.Value = orderModel;
+				var orderModel = await cartService.GetOrder(orderId);
 
-				if (orderModel.IsPreOrder)
+				// A null result keeps the last order on screen.
+				if (orderModel != null)
 				{
-					AllowReorder.Value = false;
+					// Setting Order raises OrderChanged, so location text is updated before the
+					// thank-you text and codes.
+					Order.Value = orderModel;
+
+					if (orderModel.IsPreOrder)
+					{
+						AllowReorder.Value = false;
+					}
+
+					CreateThankYouDescription();
+
+					CustomOption.Value = orderModel.CustomOption;
+					PromotionCode.Value = orderModel.PromotionCode;
 				}
-
-				CreateThankYouDescription();
-
-				CustomOption.Value = orderModel.CustomOption;
-				PromotionCode.Value = orderModel.PromotionCode;
 			}
-
-			refreshingOrders = false;
+			finally
+			{
+				refreshingOrders = false;
+			}
 		}
 
 		#endregion

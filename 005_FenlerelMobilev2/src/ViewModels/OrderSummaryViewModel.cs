@@ -579,84 +579,89 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             var consentOk = true;
 
-            ShowProcessing(true);
-
-            // Check for consent
-            var consent = await venueService.GetConsent(Terminal.Value.TerminalEntityID);
-
-            if (consent != null && !string.IsNullOrEmpty(consent.Terms))
+            try
             {
-                ShowProcessing(false);
-
-                // The terms page answers through ConsentMessage. OnConsentMessage completes this
-                // source, and it is cleared afterwards so that stray messages are ignored. The
-                // await below does not finish until a ConsentMessage arrives.
-                consentTask = new TaskCompletionSource<ConsentMessage>();
-                await NavigationService.Navigate<TermsViewModel, VenueConsentModel>(new VenueConsentModel { Consent = consent, Venue = Venue.Value, Terminal = Terminal.Value });
-                var consentResult = await consentTask.Task;
-                consentTask = null;
-
-                // Any reason other than requirements met, including the user backing out, counts
-                // as refusal.
-                consentOk = consentResult.Reason == ConsentMessage.ReasonCode.ConsentRequirementsMet;
-
                 ShowProcessing(true);
-            }
 
-            if (consentOk)
-            {
-                if (await CheckBiometrics())
+                // Check for consent
+                var consent = await venueService.GetConsent(Terminal.Value.TerminalEntityID);
+
+                if (consent != null && !string.IsNullOrEmpty(consent.Terms))
                 {
-                    // -1 is passed as the code when biometrics stand in for the security code.
-                    result = await SubmitOrder(-1);
+                    ShowProcessing(false);
+
+                    // The terms page answers through ConsentMessage. OnConsentMessage completes this
+                    // source, and it is cleared afterwards so that stray messages are ignored. The
+                    // await below does not finish until a ConsentMessage arrives.
+                    consentTask = new TaskCompletionSource<ConsentMessage>();
+                    await NavigationService.Navigate<TermsViewModel, VenueConsentModel>(new VenueConsentModel { Consent = consent, Venue = Venue.Value, Terminal = Terminal.Value });
+                    var consentResult = await consentTask.Task;
+                    consentTask = null;
+
+                    // Any reason other than requirements met, including the user backing out, counts
+                    // as refusal.
+                    consentOk = consentResult.Reason == ConsentMessage.ReasonCode.ConsentRequirementsMet;
+
+                    ShowProcessing(true);
+                }
+
+                if (consentOk)
+                {
+                    if (await CheckBiometrics())
+                    {
+                        // -1 is passed as the code when biometrics stand in for the security code.
+                        result = await SubmitOrder(-1);
+                    }
+                    else
+                    {
+                        // Cleared before every prompt so that a code accepted on an earlier attempt
+                        // cannot submit this order.
+                        passwordResetCodeAccepted = false;
+                        // The security code popup reports back by message, so the wait is tied to the
+                        // page's Disappearing event. AutoReset means one Set releases exactly one
+                        // wait.
+                        var waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+                        var viewModel = MvvmCross.Mvx.IoCProvider.IoCConstruct<SecurityCodeViewModel>();
+                        viewModel.Prepare(SecurityCodeViewModel.ModeType.Check, null, null);
+                        SecurityCodePage page = new SecurityCodePage();
+                        page.Disappearing += (sender, e) =>
+                        {
+                            waitHandle.Set();
+                        };
+                        page.BindingContext = viewModel;
+                        await viewModel.Initialize();
+                        ShowProcessing(false);
+                        await PopupNavigation.Instance.PushAsync(page, true);
+                        // WaitOne blocks, so it runs on a pool thread to keep the UI thread free to
+                        // show and close the popup. The result flags have already been set by
+                        // OnSecurityCodeMessage before the page disappears.
+                        await Task.Run(() =>
+                        {
+                            return waitHandle.WaitOne();
+                        });
+
+                        ShowProcessing(true);
+                        // This stays false when the popup is dismissed without a passing code, so
+                        // closing it ends OnPay with no order submitted.
+                        if (passwordResetCodeAccepted)
+                        {
+                            result = await SubmitOrder(passwordResetCode);
+                        }
+                    }
                 }
                 else
                 {
-                    // Cleared before every prompt so that a code accepted on an earlier attempt
-                    // cannot submit this order.
-                    passwordResetCodeAccepted = false;
-                    // The security code popup reports back by message, so the wait is tied to the
-                    // page's Disappearing event. AutoReset means one Set releases exactly one
-                    // wait.
-                    var waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
-                    var viewModel = MvvmCross.Mvx.IoCProvider.IoCConstruct<SecurityCodeViewModel>();
-                    viewModel.Prepare(SecurityCodeViewModel.ModeType.Check, null, null);
-                    SecurityCodePage page = new SecurityCodePage();
-                    page.Disappearing += (sender, e) =>
-                    {
-                        waitHandle.Set();
-                    };
-                    page.BindingContext = viewModel;
-                    await viewModel.Initialize();
                     ShowProcessing(false);
-                    await PopupNavigation.Instance.PushAsync(page, true);
-                    // WaitOne blocks, so it runs on a pool thread to keep the UI thread free to
-                    // show and close the popup. The result flags have already been set by
-                    // OnSecurityCodeMessage before the page disappears.
-                    await Task.Run(() =>
-                    {
-                        return waitHandle.WaitOne();
-                    });
-
-                    ShowProcessing(true);
-                    // This stays false when the popup is dismissed without a passing code, so
-                    // closing it ends OnPay with no order submitted.
-                    if (passwordResetCodeAccepted)
-                    {
-                        result = await SubmitOrder(passwordResetCode);
-                    }
+                    await dialogs.AlertAsync("Could not place order, venue requires acceptance of terms and conditions.", "Error");
                 }
             }
-            else
+            finally
             {
+                // Reached on every path through the consent step, also when a call throws, so the busy
+                // flag and the loader are always released here.
                 ShowProcessing(false);
-                await dialogs.AlertAsync("Could not place order, venue requires acceptance of terms and conditions.", "Error");
+                IsBusy.Value = false;
             }
-
-            // Reached on every path through the consent step, so the busy flag and the loader are
-            // always released here.
-            ShowProcessing(false);
-            IsBusy.Value = false;
 
             return result;
         }

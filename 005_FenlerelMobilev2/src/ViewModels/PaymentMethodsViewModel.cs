@@ -71,24 +71,29 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         public async Task GetPaymentCards()
         {
-            // The flag is set before the await and cleared after it, so only one fetch runs at a
-            // time. If the service throws, the flag stays true and later refreshes are skipped.
+            // The flag is set before the await and cleared after it, also when the service throws,
+            // so only one fetch runs at a time.
             if (retreivingCards)
             {
                 //We are still waiting for other info to process code restricts users from multiple clicks.
                 return;
             }
             retreivingCards = true;
-            List<PaymentCardsViewModel> paymentCards = await userService.GetPaymentCards();
-            
-            // A null result keeps the cards already shown instead of clearing the list.
-            if (paymentCards != null)
+            try
             {
-                // Replaces the whole list in one call, so an empty result empties the list.
-                this.PaymentMethodList.ReplaceRange(paymentCards, 0, PaymentMethodList.Count);
+                List<PaymentCardsViewModel> paymentCards = await userService.GetPaymentCards();
+            
+                // A null result keeps the cards already shown instead of clearing the list.
+                if (paymentCards != null)
+                {
+                    // Replaces the whole list in one call, so an empty result empties the list.
+                    this.PaymentMethodList.ReplaceRange(paymentCards, 0, PaymentMethodList.Count);
+                }
             }
-
-            retreivingCards = false;
+            finally
+            {
+                retreivingCards = false;
+            }
         }
 
         private void OnMvxNotifyTaskException(Exception exception)

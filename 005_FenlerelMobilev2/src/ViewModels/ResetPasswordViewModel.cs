@@ -78,9 +78,16 @@ namespace Fenlerel.Mobile.v2.ViewModels
             }
             dialogs.ShowLoading("Processing");
 
-            // Uses resetParams, so Prepare must have run first; otherwise this throws on null.
-            bool changePasswordSuccess = await userService.ForgotPasswordConfirmation(resetParams.email,resetParams.phoneNumber,resetParams.code,NewPassword.Value);
-            dialogs.HideLoading();
+            bool changePasswordSuccess;
+            try
+            {
+                // Uses resetParams, so Prepare must have run first; otherwise this throws on null.
+                changePasswordSuccess = await userService.ForgotPasswordConfirmation(resetParams.email,resetParams.phoneNumber,resetParams.code,NewPassword.Value);
+            }
+            finally
+            {
+                dialogs.HideLoading();
+            }
             if (changePasswordSuccess)
             {
                 await dialogs.AlertAsync("Your password has now been changed.", "Complete");

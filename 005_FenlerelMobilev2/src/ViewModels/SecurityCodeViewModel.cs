@@ -356,9 +356,18 @@ namespace Fenlerel.Mobile.v2.ViewModels
             return securityCode[0] * 1000 + securityCode[1] * 100 + securityCode[2] * 10 + securityCode[3];
         }
 
+        /// <summary>
+        /// A check or set that throws leaves the keypad ready for the code to be entered again.
+        /// </summary>
         private void OnMvxNotifyTaskException(Exception exception)
         {
             Log.Error(exception.Message);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                CodeIndex.Value = 0;
+                CheckingCode.Value = false;
+                NavBarBackButtonVisible = true;
+            });
         }
         private void PressDigit(int param)
         {

@@ -272,6 +272,7 @@ namespace Fenlerel.Mobile.v2.ViewModels {
 						expandedMenu.Add(newProductListItemViewModel);
 				}
 			}
+			displayMenuList = expandedMenuList;
 			IsSearching.Value = false;
 		}
 
@@ -483,11 +484,10 @@ namespace Fenlerel.Mobile.v2.ViewModels {
 					IsCartEmpty.Value = Cart.Value.IsEmpty();
 					break;
 				case CartMessage.ReasonCode.Cleared:
-					// Only interested in refreshing the cart if it is the one for this venue
-					if (message.VenueId == Venue.Value.Id) {
-						Cart.Value = cartService.GetCart(Terminal.Value);
-						Cart.Value.Menu = Menu;
-					}
+					// Only interested in refreshing the cart if it is the one for this terminal
+					// (carts are cleared by terminal id)
+					if (message.VenueId == Terminal.Value.TerminalEntityID)
+						UpdateAllProductListItems();
 					break;
 			}
 		}

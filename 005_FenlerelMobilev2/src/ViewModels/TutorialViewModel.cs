@@ -117,16 +117,22 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             userDialogs.ShowLoading("Loading Categories");
 
-            // Fills the venue cache at fixed coordinates, since category filtering below reads
-            // VenueCache.
-            await venueService.GetVenues(52.4862, 1.8904);
-
             List<CategoriesResponse> cr;
-            cr = await cartService.GetCategories(false);
+            try
+            {
+                // Fills the venue cache at fixed coordinates, since category filtering below reads
+                // VenueCache.
+                await venueService.GetVenues(52.4862, 1.8904);
 
-            cr = await cartService.UpdateAndFilterCategories(cr, venueService.VenueCache);
-            cartService.CategoryFavourites(); 
-            userDialogs.HideLoading();
+                cr = await cartService.GetCategories(false);
+
+                cr = await cartService.UpdateAndFilterCategories(cr, venueService.VenueCache);
+                cartService.CategoryFavourites(); 
+            }
+            finally
+            {
+                userDialogs.HideLoading();
+            }
 
             // Fewer than five categories means the user cannot pick the five the last slide asks
             // for, so this is treated as a load failure.

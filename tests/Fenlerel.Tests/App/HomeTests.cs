@@ -70,6 +70,25 @@ namespace Fenlerel.Tests.App
         }
 
         [Fact]
+        public async Task Job24_PullToRefreshAfterANetworkFailureFetchesAgain()
+        {
+            await using var phone = await Phone.StartAsync();
+            var home = await HomeAsync(phone);
+            var model = (HomeViewModel)await phone.Ui(() => home.BindingContext);
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => ((IListViewController)home.Find<StretchyListView>(l => l.IsPullToRefreshEnabled)).SendRefreshing());
+                await phone.WaitFor(() => !model.IsFindingVenues.Value, "the failed refresh to end");
+            }
+            lock (phone.Store)
+                phone.Store.Seed.Venues.Single(v => v.VenueEntityID == OldCrown).IsActive = false;
+
+            await phone.Ui(() => ((IListViewController)home.Find<StretchyListView>(l => l.IsPullToRefreshEnabled)).SendRefreshing());
+
+            await phone.WaitFor(() => Names(Rows(home)).SequenceEqual(new[] { Bean, Harbour }), "the list without the closed venue");
+        }
+
+        [Fact]
         public async Task Job25_VenueStatusFollowsTerminalSchedules()
         {
             await using var phone = await Phone.StartAsync();
@@ -119,6 +138,32 @@ namespace Fenlerel.Tests.App
 
             var page = await phone.Shown<CollectionPointPage>();
             Assert.Equal(expected, await phone.WaitFor(() => TerminalRows(page).Length == expected.Length ? TerminalRows(page) : null, "the collection points"));
+        }
+
+        [Fact]
+        public async Task Job25_CollectionPointsRefreshOnResumeAfterANetworkFailure()
+        {
+            await using var phone = await Phone.StartAsync();
+            lock (phone.Store)
+            {
+                NoEvents(phone.Store);
+                SetSchedule(phone.Store, Kitchen, open: true, action: "V");
+            }
+            var home = await HomeAsync(phone);
+            await phone.Ui(() => VenueCell(home, Crown).Tap());
+            var page = await phone.Shown<CollectionPointPage>();
+            await phone.WaitFor(() => TerminalRows(page).SequenceEqual(new[] { "Main Bar", "Kitchen" }) && !Phone.Field<bool>(page.BindingContext, "refreshingTerminalSchedules"), "both open");
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => Application.Current.SendResume());
+                await phone.WaitFor(() => !Phone.Field<bool>(page.BindingContext, "refreshingTerminalSchedules"), "the failed refresh to end");
+            }
+            lock (phone.Store)
+                SetSchedule(phone.Store, Kitchen, open: false, action: "V");
+
+            await phone.Ui(() => Application.Current.SendResume());
+
+            await phone.WaitFor(() => TerminalRows(page).SequenceEqual(new[] { "Main Bar", "Kitchen | Closed" }), "the kitchen closed");
         }
 
         [Fact]
@@ -298,6 +343,20 @@ namespace Fenlerel.Tests.App
             var page = await phone.Shown<EventPage>();
             await phone.WaitFor(() => page.FindText("Quiz Night") != null, "the venue's event");
             Assert.NotNull(await phone.Ui(() => page.FindText(Crown)));
+        }
+
+        [Fact]
+        public async Task Job31_EventsThatCannotBeLoadedShowNone()
+        {
+            await using var phone = await Phone.StartAsync();
+            var home = await HomeAsync(phone);
+
+            using (phone.ApiFails(network: false))
+            {
+                await phone.Ui(() => VenueCell(home, Crown).Tap());
+                var page = await phone.Shown<EventPage>();
+                await phone.WaitFor(() => page.FindText("There are currently no events available at this venue."), "no events");
+            }
         }
 
         [Theory]

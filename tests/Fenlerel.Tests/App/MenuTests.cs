@@ -119,13 +119,21 @@ namespace Fenlerel.Tests.App
             Assert.True(snacksClosedWhenShown);
         }
 
-        [Fact]
-        public async Task Job36_MenuOutOfDateMessageReloadsMenu()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // a search open when the menu reloads
+        public async Task Job36_MenuOutOfDateMessageReloadsMenu(bool searching)
         {
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             await Shop.CustomerAsync(phone);
             var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
+            if (searching)
+            {
+                await phone.Ui(() => menu.Find<ImageButton>(b => b.Source is FileImageSource f && f.File == "icon_search").Tap());
+                var search = await phone.WaitFor(() => menu.Find<Entry>(e => e.Placeholder == "Search"), "the search box");
+                await phone.Ui(() => search.Text = "Americano");
+            }
             await Shop.AddAsync(phone, menu, "Hot Drinks", "Americano");
             lock (phone.Store)
                 phone.Store.Seed.Products.Single(p => p.Name == "Americano").Price = 3.00m;
@@ -140,6 +148,7 @@ namespace Fenlerel.Tests.App
 
             await phone.Shown<TerminalPage>();
             await phone.WaitFor(() => menu.FindText("Checkout £3.00"), "the reloaded price");
+            Assert.Null(await phone.Ui(() => menu.FindText("£2.70")));
             await phone.Ui(() => menu.TapText("Hot Drinks"));
             await phone.WaitFor(() => menu.FindText("£3.00"), "the row's new price");
         }
@@ -166,6 +175,12 @@ namespace Fenlerel.Tests.App
             await phone.Ui(() => search.Text = "");
             await phone.WaitFor(() => menu.FindText("Snacks"), "the groups back");
             Assert.Null(await phone.Ui(() => menu.FindText("Lemonade")));
+
+            // The schedule timer runs while the menu is shown and stops once it is closed.
+            await phone.WaitFor(() => Phone.Field<System.Timers.Timer>(menu.ViewModel, "updateTimer").Enabled, "the timer running");
+            await phone.Ui(() => menu.TapText("<"));
+            await phone.WaitFor(() => phone.Start.Platform.ShownPage != menu, "the menu closed");
+            Assert.False(Phone.Field<System.Timers.Timer>(menu.ViewModel, "updateTimer").Enabled);
         }
 
         [Fact]
@@ -256,12 +271,15 @@ namespace Fenlerel.Tests.App
             await phone.WaitFor(() => menu.FindText(checkout), checkout);
         }
 
-        [Fact]
-        public async Task Job38_OptionQuantitiesStopAtTheGroupMaximum()
+        [Theory]
+        [InlineData(2, "2", "Checkout £7.95")]
+        [InlineData(-1, "3", "Checkout £8.45")] // no maximum
+        public async Task Job38_OptionQuantitiesStopAtTheGroupMaximum(int max, string quantity, string checkout)
         {
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             Shop.Extras(phone).OptionQuantities = true;
+            Shop.Extras(phone).SelectionMax = max;
             var menu = await Shop.OpenMenuAsync(phone, Shop.OldCrown, "Main Bar");
             await phone.Ui(() => menu.TapText("Snacks"));
             await phone.WaitFor(() => menu.FindText("Loaded Nachos"), "the product row");
@@ -270,10 +288,10 @@ namespace Fenlerel.Tests.App
 
             for (var i = 0; i < 3; i++)
                 await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<Button>(b => b.Text == "+").Tap());
-            Assert.Equal("2", await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<NumberModifierView>().Find<Label>().Text));
+            Assert.Equal(quantity, await phone.Ui(() => Shop.OptionRow(popup, "Jalapenos (+£0.50)").Find<NumberModifierView>().Find<Label>().Text));
             await phone.Ui(() => popup.TapText("Update Cart"));
 
-            await phone.WaitFor(() => menu.FindText("Checkout £7.95"), "the price of two extras");
+            await phone.WaitFor(() => menu.FindText(checkout), "the price of the extras");
         }
 
         [Fact]

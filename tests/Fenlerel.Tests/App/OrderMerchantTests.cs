@@ -53,6 +53,11 @@ namespace Fenlerel.Tests.App
             await phone.SelectTab("My Orders");
             var page = await phone.Shown<MyOrdersPage>();
             await phone.WaitFor(() => Rows(page).Contains("Order 1001"), "the first order");
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => ((IListViewController)page.Find<ListView>()).SendRefreshing());
+                await phone.WaitFor(() => !page.Find<ListView>().IsRefreshing, "the failed refresh to end");
+            }
             AddOrder(phone, OrderStatus.SUBMITTED, minutesAgo: 1);
 
             await phone.Ui(() => ((IListViewController)page.Find<ListView>()).SendRefreshing());
@@ -159,11 +164,16 @@ namespace Fenlerel.Tests.App
             Assert.Equal("1001", await phone.Ui(() => page.Find<ZXing.Net.Mobile.Forms.ZXingBarcodeImageView>().BarcodeValue));
             foreach (var text in new[] { "Collect your order from the Main Bar.", "Collect at bar", "The Old Crown", "Collection from", "Main Bar", "2 x Lemonade", "£4.00", "1 x Chunky Chips", "£3.50", "£7.50" })
                 Assert.True(await phone.Ui(() => page.FindText(text) != null), text);
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => ShortenTimer(page.ViewModel));
+                await phone.WaitFor(() => Phone.Field<bool>(page.ViewModel, "refreshingOrders"), "a refresh while offline");
+                await phone.WaitFor(() => !Phone.Field<bool>(page.ViewModel, "refreshingOrders"), "the failed refresh to end");
+            }
             lock (phone.Store)
             {
                 order.Status = OrderStatus.ACKNOWLEDGED;
             }
-            await phone.Ui(() => ShortenTimer(page.ViewModel));
             await phone.WaitFor(() => page.FindText("Preparing"), "the new status");
         }
 
@@ -270,6 +280,11 @@ namespace Fenlerel.Tests.App
 
             await phone.WaitFor(() => DeckRows(deck).SequenceEqual(new[] { "New", "1002 (Received) (Collect at bar)", "1001 (Received) (Collect at bar)",
                 "Preparing", "1003 (Preparing) (Collect at bar)", "Ready", "1004 (Ready) (Collect at bar)" }), "the deck");
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => ((IListViewController)deck.Find<ListView>()).SendRefreshing());
+                await phone.WaitFor(() => !deck.Find<ListView>().IsRefreshing, "the failed refresh to end");
+            }
             AddOrder(phone, OrderStatus.SUBMITTED, minutesAgo: 1);
             await phone.Ui(() => ((IListViewController)deck.Find<ListView>()).SendRefreshing());
             await phone.WaitFor(() => DeckRows(deck).ElementAt(3) == "1007 (Received) (Collect at bar)", "the new order after a refresh");

@@ -12,6 +12,7 @@ using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Mobile.v2;
 using Fenlerel.Mobile.v2.Controls;
 using Fenlerel.Mobile.v2.Services.Interfaces;
+using Fenlerel.Mobile.v2.ViewModels;
 using Fenlerel.Mobile.v2.Views;
 using static Fenlerel.Legacy.Common.MobileRequestModels;
 
@@ -527,6 +528,11 @@ namespace Fenlerel.Tests.App
             await phone.WaitFor(() => popup.FindText("Invalid security code, please try again."), "the refusal");
             lock (phone.Store)
                 Assert.Empty(phone.Store.Orders);
+            using (phone.ApiFails())
+            {
+                await Shop.EnterCodeAsync(phone, "1234");
+                await phone.WaitFor(() => !((SecurityCodeViewModel)popup.BindingContext).CheckingCode.Value, "the failed check to end");
+            }
             await Shop.EnterCodeAsync(phone, "1234");
             await phone.Shown<OrderDetailsPage>();
         }
@@ -550,6 +556,30 @@ namespace Fenlerel.Tests.App
             Assert.Empty(PopupNavigation.Instance.PopupStack);
             lock (phone.Store)
                 Assert.Single(phone.Store.Orders);
+        }
+
+        [Fact]
+        public async Task Job44_PayAfterANetworkFailureIsTakenAgain()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            await Shop.CustomerAsync(phone);
+            var menu = await Shop.OpenMenuAsync(phone, Shop.BeanThere, "Counter");
+            await Shop.AddAsync(phone, menu, "Bakery", "Almond Croissant");
+            var summary = await Shop.CheckoutAsync(phone, menu, "Checkout £2.95");
+            await Shop.ChooseServiceAsync(phone, summary, "Take away");
+            await phone.WaitFor(() => summary.FindText("Visa *1111"), "the card");
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => summary.TapText("Pay"));
+                await phone.WaitFor(() => !summary.ViewModel.IsBusy.Value, "the failed payment to end");
+            }
+            Assert.False(UserDialogs.IsLoading);
+
+            await Shop.PayAsync(phone, summary);
+            await Shop.EnterCodeAsync(phone, "1234");
+
+            await phone.Shown<OrderDetailsPage>();
         }
 
         [Fact]

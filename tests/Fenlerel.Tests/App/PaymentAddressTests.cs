@@ -43,6 +43,12 @@ namespace Fenlerel.Tests.App
         {
             await using var phone = await Phone.StartAsync();
             var methods = await OpenPaymentMethodsAsync(phone);
+            await phone.SelectTab("Home");
+            using (phone.ApiFails())
+            {
+                await phone.SelectTab("Account");
+                await phone.WaitFor(() => !Phone.Field<bool>(methods.BindingContext, "retreivingCards"), "the failed fetch to end");
+            }
 
             await phone.Ui(() => methods.TapText("Add Payment Method"));
             var page = await phone.Shown<AddPaymentMethodPage>();
@@ -185,6 +191,13 @@ namespace Fenlerel.Tests.App
             await using var phone = await Phone.StartAsync();
             await phone.ShowTabsAsync();
             await phone.SignUpAsync();
+            var page = await OpenAddressesAsync(phone);
+            await phone.SelectTab("Home");
+            using (phone.ApiFails())
+            {
+                await phone.SelectTab("Account");
+                await phone.WaitFor(() => !Phone.Field<bool>(page.BindingContext, "retreivingAddresses"), "the failed fetch to end");
+            }
             lock (phone.Store)
             {
                 var id = Customer(phone).CustomerEntityID;
@@ -192,7 +205,8 @@ namespace Fenlerel.Tests.App
                 phone.Store.Addresses.Add(new Address(id, "Home", "B1 1AA", "Flat 1, Brindley House", "Broad Street", null, "Birmingham", "UK") { IsDefault = true });
             }
 
-            var page = await OpenAddressesAsync(phone);
+            await phone.SelectTab("Home");
+            await phone.SelectTab("Account");
 
             var rows = await phone.WaitFor(() => page.Elements().OfType<AddressViewCell>().ToArray() is var r && r.Length == 2 ? r : null, "two addresses");
             Assert.Equal(new[] { "Home", "Work" }, await phone.Ui(() => rows.Select(r => r.Address.Nickname).ToArray()));

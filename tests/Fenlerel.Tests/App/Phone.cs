@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Microsoft.AspNetCore.Builder;
@@ -125,6 +128,41 @@ namespace Fenlerel.Tests.App
             }));
             if (!signedUp)
                 throw new InvalidOperationException("Sign-up failed for " + email);
+        }
+
+        /// <summary>
+        /// Until disposed, the app's requests fail: with no connection, as when the network is down, or, with network
+        /// false, with this server's 404 for an unknown path.
+        /// </summary>
+        public IDisposable ApiFails(bool network = true)
+        {
+            var url = Api.Urls.First();
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            Environment.SetEnvironmentVariable("FENLEREL_API_URL", network ? "http://127.0.0.1:" + port : url + "/missing/");
+            return new Restore(() => Environment.SetEnvironmentVariable("FENLEREL_API_URL", url));
+        }
+
+        /// <summary>
+        /// A private field of one of the app's objects, for what its page does not show (a guard flag, a timer).
+        /// </summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (var type = target.GetType(); ; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+        }
+
+        sealed class Restore : IDisposable
+        {
+            readonly Action undo;
+            public Restore(Action undo) => this.undo = undo;
+            public void Dispose() => undo();
         }
 
         public async ValueTask DisposeAsync()

@@ -81,13 +81,18 @@ namespace Fenlerel.Tests.App
             await using var phone = await Phone.StartAsync();
             AccountSteps.Register(phone, "bob@example.com", "secret1");
             var reset = await OpenResetPasswordAsync(phone);
-
-            await phone.Ui(() =>
+            using (phone.ApiFails())
             {
-                AccountSteps.Type(reset, "New password", "newpass1");
-                AccountSteps.Type(reset, "Confirm password", "newpass1");
-                reset.TapText("Submit");
-            });
+                await phone.Ui(() =>
+                {
+                    AccountSteps.Type(reset, "New password", "newpass1");
+                    AccountSteps.Type(reset, "Confirm password", "newpass1");
+                    reset.TapText("Submit");
+                });
+                await phone.WaitFor(() => !UserDialogs.IsLoading, "the failed submit to end");
+            }
+
+            await phone.Ui(() => reset.TapText("Submit"));
 
             await phone.Shown<LogInPage>();
             Assert.Equal("Your password has now been changed.", UserDialogs.LastAlert.Message);

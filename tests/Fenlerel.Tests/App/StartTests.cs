@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.Messenger;
+using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -9,6 +10,7 @@ using Fenlerel.Host;
 using Fenlerel.Mobile.v2;
 using Fenlerel.Mobile.v2.Models;
 using Fenlerel.Mobile.v2.Services.Interfaces;
+using Fenlerel.Mobile.v2.ViewModels;
 using Fenlerel.Mobile.v2.Views;
 
 namespace Fenlerel.Tests.App
@@ -24,6 +26,19 @@ namespace Fenlerel.Tests.App
             var page = await phone.Shown<TutorialPage>();
 
             Assert.Same(page, await phone.Ui(() => Application.Current.MainPage));
+        }
+
+        [Fact]
+        public async Task Job2_ChooseFavouritesThatCannotLoadHidesTheLoading()
+        {
+            await using var phone = await Phone.StartAsync();
+            var tutorial = await phone.Shown<TutorialPage>();
+
+            // The last slide's "Choose Favourites" button runs this command (the host's screen does not lay out carousel items).
+            using (phone.ApiFails())
+                await phone.Ui(() => ((TutorialViewModel)tutorial.BindingContext).OnChooseFavouritesCommand.Execute(null));
+
+            await phone.WaitFor(() => !UserDialogs.IsLoading, "the loading hidden");
         }
 
         [Fact]
