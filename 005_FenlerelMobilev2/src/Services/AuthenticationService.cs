@@ -255,7 +255,7 @@ namespace Fenlerel.Mobile.v2.Services
                             param.Add(IAnalyticsService.paramLoginType, IAnalyticsService.valueLoginFacebook);
                             param.Add(IAnalyticsService.paramError, error);
                             analyticsService.LogEvent(IAnalyticsService.loginFail, param);
-
+                            return false;
                         }
                     }
                 }
@@ -264,9 +264,8 @@ namespace Fenlerel.Mobile.v2.Services
             {
                 log.Trace("Could not login with facebook: " + exc.Message);
             }
-            // Reached on success-less paths and on exceptions. Every failed Facebook attempt
-            // publishes this generic LogInFailed, so after a server rejection the UI gets two
-            // failure messages, the server's first.
+            // Reached on success-less paths and on exceptions; a server rejection has already
+            // published the server's message and returned.
             IsBusy = false;
             messenger.Publish(new AuthenticationMessage(this, AuthenticationMessage.ReasonCode.LogInFailed, "Could not login with facebook"));
             return false;

@@ -382,7 +382,7 @@ namespace Fenlerel.Mobile.v2.Services
             {
                 // The server issues a new token on password change; storing it keeps the session
                 // authenticated with the new credentials.
-                await authenticationService.SetAuthenticationToken(result.response.token);
+                await authenticationService.SetAuthenticationToken(result.response?.token);
             }
 
             return result != null;

@@ -465,7 +465,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         public string MakeFullLink(string link)
         {
-            if ((link.Substring(0, 4) != "http"))
+            if (!link.StartsWith("http"))
             {
                 link = "http://" + link;
             }

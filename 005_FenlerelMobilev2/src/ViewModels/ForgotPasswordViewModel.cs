@@ -97,7 +97,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
                 // Released by the popup page's Disappearing event. AutoReset means each Set wakes
                 // one wait.
-                EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+                using EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
                 var securityVM = Mvx.IoCProvider.IoCConstruct<SecurityCodeViewModel>();
                 securityVM.Prepare(SecurityCodeViewModel.ModeType.PasswordCode, EmailValid.Value ? EmailAddress.Value : null, MobileNumberValid.Value ? PhoneNumber.Value : null);

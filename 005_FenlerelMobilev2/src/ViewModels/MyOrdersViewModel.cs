@@ -224,9 +224,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 // OrderEntityID must be a valid Guid string, or the Guid constructor throws.
                 if (await cartService.DeleteOrder(new Guid(order.OrderEntityID)))
                 {
-                    // The order is removed from every non-ticket group since only one holds it;
-                    // the Tickets group is not touched, so a deleted ticket stays until the next
-                    // refresh.
+                    // The order is removed from every group since only one holds it.
+                    ticketOrders.Remove(order);
                     pendingOrders.Remove(order);
                     completedOrders.Remove(order);
                     rejectedOrders.Remove(order);

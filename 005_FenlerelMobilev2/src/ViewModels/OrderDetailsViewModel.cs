@@ -202,121 +202,115 @@ namespace Fenlerel.Mobile.v2.ViewModels
 			// being copied into the cart, and comes back on only if this page is still shown: a
 			// re-order that opens the menu and summary has hidden it.
 			refreshTimer.Enabled = false;
-			await Reorder(Order.Value);
-			refreshTimer.Enabled = ViewModelVisible;
+			try
+			{
+				await Reorder(Order.Value);
+			}
+			finally
+			{
+				refreshTimer.Enabled = ViewModelVisible;
+			}
 		}
 
 		/// <summary>
 		/// Returns false and shows an alert at the first check that fails: terminal, venue, event,
-		/// event terminal or products. Every exit hides the loading dialog first.
+		/// event terminal or products. Every exit hides the loading dialog first, also a call that
+		/// throws.
 		/// </summary>
 		public async Task<bool> Reorder(OrderViewModel order)
 		{
 			dialogs.ShowLoading("Processing");
 
-			var terminal = await cartService.GetTerminalById(order.TerminalEntityID.ToString());
-			if (terminal == null)
+			try
 			{
-				dialogs.HideLoading();
-				await dialogs.AlertAsync("Venue is no longer available for re-ordering!", "Re-order", "Cancel");
-				return false;
-			}
-
-			// The venue must still appear in the venue list; these fixed coordinates are the query
-			// point used for that lookup.
-			var venues = await venueService.GetVenues(52.4862, 1.8904);
-			var venueResponse = venues?.FirstOrDefault(item => item.Id == terminal.VenueEntityID);
-			if (venueResponse == null)
-			{
-				dialogs.HideLoading();
-				await dialogs.AlertAsync("Venue is no longer available for re-ordering!", "Re-order", "Cancel");
-				return false;
-			}
-
-			EventResponse eventResponse = null;
-			IList<Terminal> eventTerminals = null;
-
-			if (order.EventEntityID != null)
-			{
-				// An empty Guid is treated like no event, so only a real event is checked.
-				if (order.EventEntityID != null && order.EventEntityID != Guid.Empty)
+				var terminal = await cartService.GetTerminalById(order.TerminalEntityID.ToString());
+				if (terminal == null)
 				{
-					var events = await cartService.GetEvents(venueResponse.Id.ToString());
+					dialogs.HideLoading();
+					await dialogs.AlertAsync("Venue is no longer available for re-ordering!", "Re-order", "Cancel");
+					return false;
+				}
 
-					eventResponse = events?.FirstOrDefault(item => item.EventEntityID == order.EventEntityID.Value);
+				// The venue must still appear in the venue list; these fixed coordinates are the query
+				// point used for that lookup.
+				var venues = await venueService.GetVenues(52.4862, 1.8904);
+				var venueResponse = venues?.FirstOrDefault(item => item.Id == terminal.VenueEntityID);
+				if (venueResponse == null)
+				{
+					dialogs.HideLoading();
+					await dialogs.AlertAsync("Venue is no longer available for re-ordering!", "Re-order", "Cancel");
+					return false;
+				}
 
+				EventResponse eventResponse = null;
+				IList<Terminal> eventTerminals = null;
 
-					if (eventResponse == null)
+				if (order.EventEntityID != null)
+				{
+					// An empty Guid is treated like no event, so only a real event is checked.
+					if (order.EventEntityID != null && order.EventEntityID != Guid.Empty)
 					{
-						dialogs.HideLoading();
-						await dialogs.AlertAsync("Event is no longer available for re-ordering!", "Re-order", "Cancel");
-						return false;
-					}
+						var events = await cartService.GetEvents(venueResponse.Id.ToString());
 
-					var isEventOpen = ScheduleInstance.GetScheduleAvailability(eventResponse.ScheduleInstances,
-																			   DateTime.Now) == ScheduleAction.Open;
+						eventResponse = events?.FirstOrDefault(item => item.EventEntityID == order.EventEntityID.Value);
 
-					eventTerminals = await cartService.GetTerminalsForEvent(eventResponse.EventEntityID.ToString());
 
-					// The event must be open now and must still list the order's original
-					// terminal.
-					if (eventTerminals == null || eventTerminals.Count == 0 ||
-						eventTerminals.FirstOrDefault(term => term.TerminalEntityID == terminal.TerminalEntityID) == null ||
-						!isEventOpen)
-					{
-						dialogs.HideLoading();
-						await dialogs.AlertAsync("Event is no longer available for re-ordering!", "Re-order", "Cancel");
-						return false;
+						if (eventResponse == null)
+						{
+							dialogs.HideLoading();
+							await dialogs.AlertAsync("Event is no longer available for re-ordering!", "Re-order", "Cancel");
+							return false;
+						}
+
+						var isEventOpen = ScheduleInstance.GetScheduleAvailability(eventResponse.ScheduleInstances,
+																				   DateTime.Now) == ScheduleAction.Open;
+
+						eventTerminals = await cartService.GetTerminalsForEvent(eventResponse.EventEntityID.ToString());
+
+						// The event must be open now and must still list the order's original
+						// terminal.
+						if (eventTerminals == null || eventTerminals.Count == 0 ||
+							eventTerminals.FirstOrDefault(term => term.TerminalEntityID == terminal.TerminalEntityID) == null ||
+							!isEventOpen)
+						{
+							dialogs.HideLoading();
+							await dialogs.AlertAsync("Event is no longer available for re-ordering!", "Re-order", "Cancel");
+							return false;
+						}
 					}
 				}
-			}
 
 
-			// The terminal's cart is emptied first so the reorder does not merge with items
-			// already there.
-			cartService.ClearCart(order.TerminalEntityID);
+				// The terminal's cart is emptied first so the reorder does not merge with items
+				// already there.
+				cartService.ClearCart(order.TerminalEntityID);
 
-			var cart = cartService.GetCart(terminal);
+				var cart = cartService.GetCart(terminal);
 
-			// On failure the partly filled cart is emptied so no subset of the order is left
-			// behind.
-			if (!await cartService.PopulateFromOrderViewModel(cart, order))
-			{
-				//Empty cart
-				cart.ClearAllProducts();
-
-				dialogs.HideLoading();
-				await dialogs.AlertAsync("Identical products are not available for re-ordering!", "Re-order", "Cancel");
-				return false;
-			}
-
-			//Switch to Home tab
-			await SetTab("Home", true);
-
-			// Pushes the same page chain a user would pass through, venue or event, then
-			// collection point, terminal and summary, so back navigation works normally.
-			if (venueResponse.EventCount > 0 || venueResponse.AlwaysShowEvents)
-			{
-				//Show event
-				await NavigationService.Navigate<EventViewModel, VenueResponse>(venueResponse);
-
-				//Show collection point
-				if (eventResponse != null && eventTerminals != null && eventTerminals.Count > 1)
+				// On failure the partly filled cart is emptied so no subset of the order is left
+				// behind.
+				if (!await cartService.PopulateFromOrderViewModel(cart, order))
 				{
-					await NavigationService.Navigate<CollectionPointViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
-					{
-						Venue = venueResponse,
-						EventGuid = order.EventEntityID
-					});
+					//Empty cart
+					cart.ClearAllProducts();
+
+					dialogs.HideLoading();
+					await dialogs.AlertAsync("Identical products are not available for re-ordering!", "Re-order", "Cancel");
+					return false;
 				}
-			}
-			else
-			{
-				//Show venue
-				if (venueResponse != null)
+
+				//Switch to Home tab
+				await SetTab("Home", true);
+
+				// Pushes the same page chain a user would pass through, venue or event, then
+				// collection point, terminal and summary, so back navigation works normally.
+				if (venueResponse.EventCount > 0 || venueResponse.AlwaysShowEvents)
 				{
+					//Show event
+					await NavigationService.Navigate<EventViewModel, VenueResponse>(venueResponse);
+
 					//Show collection point
-					if (venueResponse.TerminalCount > 1)
+					if (eventResponse != null && eventTerminals != null && eventTerminals.Count > 1)
 					{
 						await NavigationService.Navigate<CollectionPointViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
 						{
@@ -325,27 +319,48 @@ namespace Fenlerel.Mobile.v2.ViewModels
 						});
 					}
 				}
+				else
+				{
+					//Show venue
+					if (venueResponse != null)
+					{
+						//Show collection point
+						if (venueResponse.TerminalCount > 1)
+						{
+							await NavigationService.Navigate<CollectionPointViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
+							{
+								Venue = venueResponse,
+								EventGuid = order.EventEntityID
+							});
+						}
+					}
+				}
+
+				//Show terminal
+				await NavigationService.Navigate<TerminalViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
+				{
+					Venue = venueResponse,
+					Terminals = new[] { terminal }.ToList(),
+					EventGuid = order.EventEntityID
+				});
+
+				await NavigationService.Navigate<OrderSummaryViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
+				{
+					Venue = venueResponse,
+					EventGuid = order.EventEntityID,
+					Terminals = new[] { terminal }.ToList(),
+					EventResponse = eventResponse
+				});
+
+				dialogs.HideLoading();
+
+				return true;
 			}
-
-			//Show terminal
-			await NavigationService.Navigate<TerminalViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
+			catch
 			{
-				Venue = venueResponse,
-				Terminals = new[] { terminal }.ToList(),
-				EventGuid = order.EventEntityID
-			});
-
-			await NavigationService.Navigate<OrderSummaryViewModel, VenueTerminalSelectionModel>(new VenueTerminalSelectionModel
-			{
-				Venue = venueResponse,
-				EventGuid = order.EventEntityID,
-				Terminals = new[] { terminal }.ToList(),
-				EventResponse = eventResponse
-			});
-
-			dialogs.HideLoading();
-
-			return true;
+				dialogs.HideLoading();
+				throw;
+			}
 		}
 
 		void UpdateLocation()
@@ -382,9 +397,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
 						if (Order.Value.IsPreOrder && Order.Value.PreOrderDeliveryTime.HasValue)
 						{
 							Location.Value = Order.Value.Terminal;
-							// The "r" format gives RFC 1123 text, which always ends in "GMT" even
-							// after ToLocalTime.
-							CollectionTime.Value = Order.Value.PreOrderDeliveryTime.Value.ToLocalTime().ToString("r");
+							// RFC 1123 text ("r") without its "GMT", as the time shown is local.
+							CollectionTime.Value = Order.Value.PreOrderDeliveryTime.Value.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss");
 						}
 						break;
 
@@ -399,7 +413,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 						if (Order.Value.IsPreOrder && Order.Value.PreOrderDeliveryTime.HasValue)
 						{
 							Location.Value = Order.Value.Terminal;
-							CollectionTime.Value = Order.Value.PreOrderDeliveryTime.Value.ToLocalTime().ToString("r");
+							CollectionTime.Value = Order.Value.PreOrderDeliveryTime.Value.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss");
 						}
 						else
 						{

@@ -336,12 +336,16 @@ namespace Fenlerel.Mobile.v2.ViewModels
                     {
                         SetDeliveryService(Cart.Value.ChooseDefaultDeliveryService());
                         hasChosenDeliveryService = false;
+                        UpdateOrderValid();
+                        UpdateDeliveryServiceText();
                     }
                 }
                 else if (Cart.Value.DeliveryType == OrderDelivery.Preordered)
                 {
                     SetDeliveryService(Cart.Value.ChooseDefaultDeliveryService());
                     hasChosenDeliveryService = false;
+                    UpdateOrderValid();
+                    UpdateDeliveryServiceText();
                 }
             }
         }
@@ -620,7 +624,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                         // The security code popup reports back by message, so the wait is tied to the
                         // page's Disappearing event. AutoReset means one Set releases exactly one
                         // wait.
-                        var waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+                        using var waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
                         var viewModel = MvvmCross.Mvx.IoCProvider.IoCConstruct<SecurityCodeViewModel>();
                         viewModel.Prepare(SecurityCodeViewModel.ModeType.Check, null, null);
                         SecurityCodePage page = new SecurityCodePage();

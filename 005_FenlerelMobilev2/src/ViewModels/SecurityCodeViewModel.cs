@@ -290,13 +290,22 @@ namespace Fenlerel.Mobile.v2.ViewModels
             dialogs.ShowLoading("Processing");
             bool success;
 
-            if (change)
+            try
             {
-                success = await userService.ChangeSecurityCode(oldCode, code);
+                if (change)
+                {
+                    success = await userService.ChangeSecurityCode(oldCode, code);
+                }
+                else
+                {
+                    success = await userService.AddSecurityCode(code);
+                }
             }
-            else
+            catch (Exception exception)
             {
-                success = await userService.AddSecurityCode(code);
+                // A call that throws is a failed set: the user is told and the popup closes.
+                Log.Error(exception.Message);
+                success = false;
             }
             dialogs.HideLoading();
             if (success)

@@ -145,8 +145,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             if (SignupProgress.Value)
                 return false;
 
-            // The label is cleared even when validation then fails, and is not restored on any
-            // path.
+            // The label is cleared while the submit runs and restored when it fails.
             SubmitButtonText.Value = "";
 
             // Invalid form: alert and return before SignupProgress is set, so the user can try
@@ -154,6 +153,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             if (!AllValid.Value)
             {
                 await dialogs.AlertAsync(@"Please complete form to register.", "Error" );
+                SubmitButtonText.Value = @"Submit";
                 return false;
             }
 
@@ -185,7 +185,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             {
                 // AutoReset: the page's Disappearing handler releases exactly one waiter, the wait
                 // below.
-                EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+                using EventWaitHandle waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
                 var securityVM = Mvx.IoCProvider.IoCConstruct<SecurityCodeViewModel>();
                 securityVM.Prepare(SecurityCodeViewModel.ModeType.Change);
@@ -209,6 +209,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 // SignupError is filled by the SignupFailed message from the messenger, so it is
                 // empty here if that message did not arrive first.
                 await dialogs.AlertAsync($"Could not create account: {SignupError.Value }", "Error" );
+                SubmitButtonText.Value = @"Submit";
             }
 
             // Reset on success and failure alike so a later submit is accepted.

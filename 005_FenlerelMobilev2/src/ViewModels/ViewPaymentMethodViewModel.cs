@@ -69,6 +69,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 else
                 {
                     await dialogs.AlertAsync("Could not set card as default.", "Error");
+                    // Nothing was saved, so the switch goes back to the card's flag.
+                    IsDefaultCard.Value = PaymentMethod.Value.IsDefault;
                 }
             }
             return false;      

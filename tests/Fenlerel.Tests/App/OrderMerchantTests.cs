@@ -245,6 +245,25 @@ namespace Fenlerel.Tests.App
         }
 
         [Fact]
+        public async Task ReorderThatCannotReachTheServerHidesTheLoading()
+        {
+            await using var phone = await Phone.StartAsync();
+            await phone.ShowTabsAsync();
+            await phone.SignUpAsync();
+            AddOrder(phone, OrderStatus.COMPLETED);
+            var page = await OpenOrderDetailsAsync(phone);
+
+            using (phone.ApiFails())
+            {
+                await phone.Ui(() => page.TapText("Re-order"));
+                await phone.WaitFor(() => !UserDialogs.IsLoading, "the loading hidden");
+            }
+
+            Assert.Same(page, await phone.Shown<OrderDetailsPage>());
+            Assert.True(RefreshTimer(page.ViewModel).Enabled);
+        }
+
+        [Fact]
         public async Task Job58_EnterAndExitMerchantMode()
         {
             await using var phone = await Phone.StartAsync();

@@ -319,6 +319,25 @@ namespace Fenlerel.Tests.App
         }
 
         [Fact]
+        public async Task SecurityCode_SetThatCannotReachTheServerAlertsAndClosesThePopup()
+        {
+            await using var phone = await Phone.StartAsync();
+            var details = await OpenMyDetailsAsync(phone);
+            await phone.Ui(() => details.TapText("Change security code"));
+            var popup = await AccountSteps.PopupAsync(phone);
+            await AccountSteps.KeyInAsync(phone, popup, "5678");
+
+            using (phone.ApiFails())
+            {
+                await AccountSteps.KeyInAsync(phone, popup, "5678");
+                await phone.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0, "the popup closed");
+            }
+
+            Assert.Equal(("Error", "Could not set new security code!"), (UserDialogs.LastAlert?.Title, UserDialogs.LastAlert?.Message));
+            Assert.False(UserDialogs.IsLoading);
+        }
+
+        [Fact]
         public async Task SecurityCode_WrongCurrentCodeShowsInvalid()
         {
             await using var phone = await Phone.StartAsync();
