@@ -497,7 +497,7 @@ namespace Fenlerel.Tests.App
             RefreshTimer(viewModel).Interval = 100;
 
         static System.Timers.Timer RefreshTimer(object viewModel) =>
-            (System.Timers.Timer)viewModel.GetType().GetField("refreshTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(viewModel);
+            Phone.Field<System.Timers.Timer>(viewModel, "refreshTimer");
 
         static Task TapRow<TCell>(Phone phone, Page page, Func<TCell, bool> match = null) where TCell : Cell =>
             phone.WaitFor(() =>
