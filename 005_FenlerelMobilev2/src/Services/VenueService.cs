@@ -68,8 +68,8 @@ namespace Fenlerel.Mobile.v2.Services
         public List<Guid> GetVenueFavourites()
         {
             // A copy is returned so callers cannot change the stored list without going through
-            // SetVenueFavourites.
-            return new List<Guid>(venueFavourites);
+            // SetVenueFavourites; favourites cleared with null read as an empty list.
+            return new List<Guid>(venueFavourites ?? new List<Guid>());
         }
         /// <summary>
         /// Passing null clears the stored key. Change detection is order-blind: the same IDs in

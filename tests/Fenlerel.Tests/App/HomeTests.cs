@@ -14,6 +14,7 @@ using Fenlerel.Host;
 using Fenlerel.Mobile.v2.Controls;
 using Fenlerel.Mobile.v2.ViewModels;
 using Fenlerel.Mobile.v2.Views;
+using Fenlerel.Mobile.v2.Services.Interfaces;
 using Map = Xamarin.Forms.GoogleMaps.Map;
 
 namespace Fenlerel.Tests.App
@@ -330,6 +331,14 @@ namespace Fenlerel.Tests.App
 
             await phone.Ui(() => ToggleFavourite(home, Harbour));
             await phone.WaitFor(() => Names(Rows(home))[0] == Bean, "distance order again");
+
+            // Null clears the stored favourites, as the setter's summary says; Home reads them again at once.
+            await phone.Ui(() => ToggleFavourite(home, Harbour));
+            await phone.WaitFor(() => Names(Rows(home))[0] == Harbour, "the favourite first");
+            await phone.Ui(() => phone.Resolve<IVenueService>().SetVenueFavourites(null));
+            await phone.WaitFor(() => Names(Rows(home))[0] == Bean, "distance order once cleared");
+            Assert.Equal("Favourite", await phone.Ui(() => ((ViewCell)VenueCell(home, Harbour)).ContextActions[0].Text));
+            Assert.Null(Preferences.Get("venue_favourites", null));
         }
 
         [Fact]
