@@ -12,9 +12,9 @@ using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Host;
 using Fenlerel.Mobile.v2.Controls;
+using Fenlerel.Mobile.v2.Services.Interfaces;
 using Fenlerel.Mobile.v2.ViewModels;
 using Fenlerel.Mobile.v2.Views;
-using Fenlerel.Mobile.v2.Services.Interfaces;
 using Map = Xamarin.Forms.GoogleMaps.Map;
 
 namespace Fenlerel.Tests.App
