@@ -73,7 +73,7 @@ namespace Fenlerel.Legacy.Common
             product.Product_text = value.Product_text;
             product.Quantity_select = value.Quantity_select;
             product.Quick_text = value.Quick_text;
-            product.RemoteId = Convert.ToString(value.RemoteId);
+            product.RemoteId = value.RemoteId;
             product.IsActive = value.IsActive;
             product.Price = value.Price;
             product.Sku = value.Sku;
@@ -211,10 +211,8 @@ namespace Fenlerel.Legacy.Common
             venue.Website = value.Website;
             venue.TermsAndConditions = value.TermsAndConditions;
             venue.IsActive = value.IsActive;
-            // The explicit casts convert the request's coordinate values to double. If the request
-            // types are nullable, a null coordinate throws InvalidOperationException here.
-            venue.Lat = (double)value.Lat;
-            venue.Long = (double)value.Long;
+            venue.Lat = value.Lat;
+            venue.Long = value.Long;
             venue.Address = value.Address;
             venue.VATNo = value.VATNo;
             venue.CompanyNumber = value.CompanyNumber;
