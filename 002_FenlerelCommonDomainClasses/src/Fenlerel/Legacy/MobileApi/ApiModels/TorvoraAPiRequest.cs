@@ -12,10 +12,10 @@ namespace Fenlerel.Legacy.MobileApi.ApiModels
     public class TorvoraAPiRequest : ITorvoraAPiRequest
     {
         private IList<KeyValuePair<string, string>> UrlKeyValues;
-        public TorvoraAPiRequest(IEnumerable<KeyValuePair<string,string>> GetUrlKeyValues)
+        public TorvoraAPiRequest(IEnumerable<KeyValuePair<string,string>> urlKeyValues)
         {
             UrlKeyValues = new List<KeyValuePair<string, string>>();
-            foreach (var item in GetUrlKeyValues)
+            foreach (var item in urlKeyValues)
             {
                 UrlKeyValues.Add(item);
             }
