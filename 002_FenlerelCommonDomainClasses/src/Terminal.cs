@@ -108,30 +108,30 @@ namespace Fenlerel.Common.DomainClasses
         
         	try {
 		        if (string.IsNullOrEmpty(customOptions)) return false;
-                var options2 = customOptions.Split(',').ToList();
+                var sections = customOptions.Split(',').ToList();
 
                 //Validation
                 //This check if all the sections other than the first section (that is the title)
                 //are filled with data.
-                for (int i = 1; i < options2.Count; i++)
+                for (int i = 1; i < sections.Count; i++)
                 {
                     // The title is never trimmed, so leading spaces survive.
-                    options2[i] = options2[i].Trim();
+                    sections[i] = sections[i].Trim();
 
-                    if (string.IsNullOrEmpty(options2[i]))
+                    if (string.IsNullOrEmpty(sections[i]))
                     {
                         return false;
                     }
                 }
 
                 //This check if atleast one section is present apart from the title
-                if (options2.Count < 2)
+                if (sections.Count < 2)
                 {
                     return false;
                 }
 
-                for (int i = 1; i < options2.Count; i++) {
-                    var displayStrings = options2[i].Split(':');
+                for (int i = 1; i < sections.Count; i++) {
+                    var displayStrings = sections[i].Split(':');
                     // Any option whose text before the first ':' contains "default" in any case is
                     // treated as default. Text after a second ':' is dropped, so "default: a:b"
                     // becomes "a".
@@ -139,19 +139,19 @@ namespace Fenlerel.Common.DomainClasses
                         //store the option number (ignoring the title)
                         //and remove "default:" from the start of the string
                         defaultOption = i - 1;
-                        options2[i] = displayStrings[1].Trim();
+                        sections[i] = displayStrings[1].Trim();
 
                         //This check if atleast one section is present apart from the default keyword. 
-                        if (string.IsNullOrEmpty(options2[i]))
+                        if (string.IsNullOrEmpty(sections[i]))
                         {
                             return false;
                         }
                     }
                 }
 
-		        title = options2[0];
-                for (int i = 1; i < options2.Count; i++) {
-                    options.Add(options2[i]);
+		        title = sections[0];
+                for (int i = 1; i < sections.Count; i++) {
+                    options.Add(sections[i]);
                 }
                 return true;
 
