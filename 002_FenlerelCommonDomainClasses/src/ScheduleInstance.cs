@@ -85,7 +85,7 @@ namespace Fenlerel.Common.DomainClasses
 
         //Return active scheduleInstances first-then inactive scheduleinstances
         public static (ICollection<ScheduleInstance> activeScheduleInstances, ICollection<ScheduleInstance> inActiveScheduleInstances) TestScheduleInstances(ICollection<ScheduleInstance> scheduleInstances, DateTime testDate, bool dateTimeIsInVenueTime = false) {
-            ICollection<ScheduleInstance> activeInstances = new List<ScheduleInstance>();;
+            ICollection<ScheduleInstance> activeInstances = new List<ScheduleInstance>();
             ICollection<ScheduleInstance> inActiveInstances = new List<ScheduleInstance>();
 
             if (scheduleInstances != null) {
