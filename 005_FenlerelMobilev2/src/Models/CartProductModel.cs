@@ -4,6 +4,7 @@ using System.Linq;
 using MvvmCross;
 using MvvmCross.Logging;
 using Newtonsoft.Json;
+using Fenlerel.Common.DomainClasses;
 using Fenlerel.Common.DomainClasses.Mobile;
 using Fenlerel.Common.DomainClasses.ViewModels;
 using Fenlerel.Common.Models.Requests;
@@ -108,7 +109,7 @@ namespace Fenlerel.Mobile.v2.Models
                     {
                         if (optionObject is MenuViewProductOptionModel option)
                         {
-                            if (optionToVariantCache.TryGetValue(optionId, out var variant) && variant.PricingMethod == 1)
+                            if (optionToVariantCache.TryGetValue(optionId, out var variant) && variant.PricingMethod == (int)PricingMethods.Override)
                             {
                                 // With several replacing options the last one in the list wins.
                                 price = option.Price;
@@ -178,7 +179,7 @@ namespace Fenlerel.Mobile.v2.Models
                                     };
                                     orderVariant.ProductOption.Add(orderOption);
 
-                                    if (variant.PricingMethod == 1)
+                                    if (variant.PricingMethod == (int)PricingMethods.Override)
                                     {
                                         price = orderOption.Price;
                                     }
@@ -258,7 +259,7 @@ namespace Fenlerel.Mobile.v2.Models
                                     };
                                     orderVariant.ProductOption.Add(orderOption);
 
-                                    if (variant.PricingMethod == 1)
+                                    if (variant.PricingMethod == (int)PricingMethods.Override)
                                     {
                                         price = orderOption.Price;
                                     }
