@@ -135,11 +135,11 @@ namespace Fenlerel.Mobile.v2.Presenters
                 // without changing what is shown.
                 if (page == childNavigationPage?.CurrentPage)
                 {
-					await (childNavigationPage as NavigationPage)?.Navigation?.PopAsync();
+					await childNavigationPage?.Navigation?.PopAsync();
                 }
                 else
                 {
-					(childNavigationPage as NavigationPage)?.Navigation?.RemovePage(page);
+					childNavigationPage?.Navigation?.RemovePage(page);
                 }
             }
             else if (childNavigationPage?.Navigation != null)
