@@ -50,8 +50,7 @@ namespace Fenlerel.Mobile.v2.Behaviours
         public static bool CheckValid(string text)
         {
             // Null and empty text both count as invalid, so a cleared field turns red.
-            var valid = text != null && Regex.IsMatch(text, validPostcodeRegex);
-            return valid;
+            return text != null && Regex.IsMatch(text, validPostcodeRegex);
         }
     }
 }
