@@ -11,7 +11,7 @@ using Fenlerel.Mobile.v2.ViewModels;
 
 namespace Fenlerel.Mobile.v2.Views {
     public partial class TerminalPage : MvxContentPage<TerminalViewModel> {
-        private sealed partial class NameScopeHelper1 {
+        private sealed partial class ImageGroupHeaderTemplate {
             internal object LoadDataTemplate() {
                 var cell = new ViewCell();
                 var nameScope = new NameScope();

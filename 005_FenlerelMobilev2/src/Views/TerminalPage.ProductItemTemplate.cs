@@ -12,7 +12,7 @@ namespace Fenlerel.Mobile.v2.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TerminalPage : MvxContentPage<TerminalViewModel>
     {        
-        private sealed partial class NameScopeHelper4
+        private sealed partial class ProductItemTemplate
         {
             /// <summary>
             /// Builds one product row in code: name on top, up to two lines of description in the

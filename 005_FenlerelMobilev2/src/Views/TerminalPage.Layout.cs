@@ -15,10 +15,10 @@ namespace Fenlerel.Mobile.v2.Views {
 
         private void __InitComponentRuntime() => global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(TerminalPage));
 
-        private sealed partial class NameScopeHelper1 { internal object[] parentValues; internal TerminalPage root; }
-        private sealed class NameScopeHelper2 { internal object[] parentValues; internal TerminalPage root; internal object LoadDataTemplate() => root.LoadGroupHeaderCell(); }
-        private sealed partial class NameScopeHelper3 { internal object[] parentValues; internal TerminalPage root; }
-        private sealed partial class NameScopeHelper4 { internal object[] parentValues; internal TerminalPage root; }
+        private sealed partial class ImageGroupHeaderTemplate { internal object[] parentValues; internal TerminalPage root; }
+        private sealed class NoImageGroupHeaderTemplate { internal object[] parentValues; internal TerminalPage root; internal object LoadDataTemplate() => root.LoadGroupHeaderCell(); }
+        private sealed partial class AndroidGroupHeaderTemplate { internal object[] parentValues; internal TerminalPage root; }
+        private sealed partial class ProductItemTemplate { internal object[] parentValues; internal TerminalPage root; }
         
         /// <summary>
         /// Builds the page in code unless a XAML resource or file provider supplies it at runtime
@@ -72,14 +72,14 @@ namespace Fenlerel.Mobile.v2.Views {
 
             // Resources
             var imageTemplate = new DataTemplate();
-            ((IDataTemplate)imageTemplate).LoadTemplate = new NameScopeHelper1 {
+            ((IDataTemplate)imageTemplate).LoadTemplate = new ImageGroupHeaderTemplate {
                 parentValues = new object[] { imageTemplate, resources, this },
                 root = this
             }.LoadDataTemplate;
             resources.Add("imageTemplate", imageTemplate);
 
             var noImageTemplate = new DataTemplate();
-            ((IDataTemplate)noImageTemplate).LoadTemplate = new NameScopeHelper2 {
+            ((IDataTemplate)noImageTemplate).LoadTemplate = new NoImageGroupHeaderTemplate {
                 parentValues = new object[] { noImageTemplate, resources, this },
                 root = this
             }.LoadDataTemplate;
@@ -91,7 +91,7 @@ namespace Fenlerel.Mobile.v2.Views {
             resources.Add("groupDataTemplateSelector", groupDataTemplateSelector);
 
             var androidImageTemplate = new DataTemplate();
-            ((IDataTemplate)androidImageTemplate).LoadTemplate = new NameScopeHelper3 {
+            ((IDataTemplate)androidImageTemplate).LoadTemplate = new AndroidGroupHeaderTemplate {
                 parentValues = new object[] { androidImageTemplate, resources, this },
                 root = this
             }.LoadDataTemplate;
@@ -269,7 +269,7 @@ namespace Fenlerel.Mobile.v2.Views {
             menuList.Footer = new Grid();
 
             var itemTemplate = new DataTemplate();
-            ((IDataTemplate)itemTemplate).LoadTemplate = new NameScopeHelper4 {
+            ((IDataTemplate)itemTemplate).LoadTemplate = new ProductItemTemplate {
                 parentValues = new object[] { itemTemplate, menuList, mainGrid, mainView, this },
                 root = this
             }.LoadDataTemplate;

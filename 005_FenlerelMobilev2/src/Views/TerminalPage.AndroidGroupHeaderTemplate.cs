@@ -10,7 +10,7 @@ namespace Fenlerel.Mobile.v2.Views
 {
     public partial class TerminalPage : MvxContentPage<TerminalViewModel>
     {
-        private sealed partial class NameScopeHelper3
+        private sealed partial class AndroidGroupHeaderTemplate
         {
             /// <summary>
             /// Builds one row for the group list; every binding below except the tap command
