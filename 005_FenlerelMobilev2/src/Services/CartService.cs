@@ -178,13 +178,13 @@ namespace Fenlerel.Mobile.v2.Services
             if (eventResponse == null)
                 return false;
 
-            var preOrderAvailable = IsPreOrderAvailble(eventResponse, dateTime);
+            var preOrderAvailable = IsPreOrderAvailable(eventResponse, dateTime);
             var instantPayAvailable = ScheduleInstance.GetScheduleAvailability(eventResponse.ScheduleInstances, dateTime, false) != ScheduleAction.Close;
 
             return preOrderAvailable && !instantPayAvailable;
         }
 
-        public bool IsPreOrderAvailble(EventResponse eventResponse, DateTime dateTime)
+        public bool IsPreOrderAvailable(EventResponse eventResponse, DateTime dateTime)
         {
             var dateTimeUTC = dateTime.ToUniversalTime();
             bool preOrderAvailable = false;

@@ -39,7 +39,7 @@ namespace Fenlerel.Mobile.v2.Services
             }
         }
 
-        public async Task<List<OrderViewModel>> GerOrders()
+        public async Task<List<OrderViewModel>> GetOrders()
         {
             var (orders, _) = await authenticationService.SendRequestAuthAsync<List<OrderViewModel>>(GlobalSettings.Instance.MerchantGetOrdersEndpoint, HttpMethod.Get);
             // A failed or empty response becomes an empty list, never null.

@@ -131,7 +131,7 @@ namespace Fenlerel.Mobile.v2.Services
         /// (possibly null) instead of a second request.
         /// </summary>
         bool gettingVenues = false;
-        public async Task<IList<VenueResponse>> GetVenues(double latitiude, double longitude)
+        public async Task<IList<VenueResponse>> GetVenues(double latitude, double longitude)
         {
             string categoryID = "";
             
@@ -147,7 +147,7 @@ namespace Fenlerel.Mobile.v2.Services
                 await cartService.GetCategories(false);
 
                 var watch = Stopwatch.StartNew();
-                (var venues, var messages) = await SendRequestAsync<VenueResponse[]>(EndPointHelper.GenerateGetVenuesHomeEndPoint(latitiude, longitude, categoryID), HttpMethod.Get);
+                (var venues, var messages) = await SendRequestAsync<VenueResponse[]>(EndPointHelper.GenerateGetVenuesHomeEndPoint(latitude, longitude, categoryID), HttpMethod.Get);
                 watch.Stop();
 				if (venues != null)
                 {

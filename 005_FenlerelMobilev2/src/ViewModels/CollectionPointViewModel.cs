@@ -163,7 +163,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             {
                 // While an event is open for pre-orders, every terminal is listed as open whatever
                 // its own schedule says.
-                if (eventResponse != null && cartService.IsPreOrderAvailble(eventResponse, DateTime.Now))
+                if (eventResponse != null && cartService.IsPreOrderAvailable(eventResponse, DateTime.Now))
                 {
                     viewModels.Add(new TerminalItemViewModel
                     {
@@ -236,7 +236,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
                 var eventOpen = ScheduleInstance.GetScheduleAvailability(eventResponse.ScheduleInstances) == ScheduleAction.Open;
 
-                if (cartService.IsPreOrderAvailble(eventResponse, DateTime.Now))
+                if (cartService.IsPreOrderAvailable(eventResponse, DateTime.Now))
                 {
                     // event open for pre-orders
 

@@ -92,7 +92,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             try
             {
-                var orders = await merchantService.GerOrders();
+                var orders = await merchantService.GetOrders();
 
                 // Orders whose status is none of 1, 2 or 3 are dropped from every group. Each group is
                 // sorted oldest first by Date.

@@ -23,7 +23,7 @@ namespace Fenlerel.Mobile.v2.Services.Interfaces
         /// </summary>
         bool IsPreOrderOnly(EventResponse eventResponse, DateTime dateTime);
 
-        bool IsPreOrderAvailble(EventResponse eventResponse, DateTime dateTime);
+        bool IsPreOrderAvailable(EventResponse eventResponse, DateTime dateTime);
 
         Task<IList<ScheduleInstance>> GetScheduleInstancesForTargetId(String terminalId);
 

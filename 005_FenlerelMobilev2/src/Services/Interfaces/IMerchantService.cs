@@ -9,7 +9,7 @@ namespace Fenlerel.Mobile.v2.Services.Interfaces
         /// <summary>
         /// Returns the full order list; status changes go one order at a time.
         /// </summary>
-        Task<List<OrderViewModel>> GerOrders();
+        Task<List<OrderViewModel>> GetOrders();
 
         Task<bool> UpdateOrderStatus(OrderViewModel order);
 

@@ -12,7 +12,7 @@ namespace Fenlerel.Mobile.v2.Services.Interfaces
         /// <summary>
         /// Coordinates are used only when the caller gives none.
         /// </summary>
-        Task<IList<VenueResponse>> GetVenues(double latitiude = 52.4862, double longitude = 1.8904);
+        Task<IList<VenueResponse>> GetVenues(double latitude = 52.4862, double longitude = 1.8904);
         Task<GetConsentResponse> GetConsent(Guid terminalEntityID);
         Task<bool> SubmitConsent(VenueConsentModel consent);
         /// <summary>
