@@ -31,7 +31,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             AddressList = new MvxObservableCollection<Address>();
             // Raising AddressList itself makes bindings refresh on any change to the collection.
-            AddressList.CollectionChanged += PaymentMethodListCollectionChanged;
+            AddressList.CollectionChanged += AddressListCollectionChanged;
 
             Title = "My Addresses";
         }
@@ -47,7 +47,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             await GetAddresses();
         }
 
-        private void PaymentMethodListCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        private void AddressListCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             RaisePropertyChanged("AddressList");
         }
@@ -60,15 +60,15 @@ namespace Fenlerel.Mobile.v2.ViewModels
             MvxNotifyTask.Create(GetAddresses(), OnMvxNotifyTaskException);
         }
 
-        private bool retreivingAddresses = false;
+        private bool retrievingAddresses = false;
         public async Task GetAddresses()
         {
             // This guard stops Initialize and ViewAppearing from running overlapping fetches.
-            if (retreivingAddresses)
+            if (retrievingAddresses)
             {
                 return;
             }
-            retreivingAddresses = true;
+            retrievingAddresses = true;
 
             try
             {
@@ -82,7 +82,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             }
             finally
             {
-                retreivingAddresses = false;
+                retrievingAddresses = false;
             }
         }
 

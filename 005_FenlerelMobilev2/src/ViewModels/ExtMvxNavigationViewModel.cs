@@ -256,7 +256,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         private readonly IAuthenticationService authenticationService;
 
         private MvxSubscriptionToken authenticationMessageSubscription = null;
-        private MvxSubscriptionToken lifcycleMessageToken = null;
+        private MvxSubscriptionToken lifecycleMessageToken = null;
 
         // Update Timer
         private Timer updateTimer;
@@ -316,10 +316,10 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             EnableUpdateTimer = false;
 
-            if (lifcycleMessageToken != null)
+            if (lifecycleMessageToken != null)
             {
-                messenger.Unsubscribe<LifecycleMessage>(lifcycleMessageToken);
-                lifcycleMessageToken = null;
+                messenger.Unsubscribe<LifecycleMessage>(lifecycleMessageToken);
+                lifecycleMessageToken = null;
             }
         }
 
@@ -414,7 +414,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         public override Task Initialize()
         {
-            lifcycleMessageToken = messenger.Subscribe<LifecycleMessage>(OnLifecycleMessage);
+            lifecycleMessageToken = messenger.Subscribe<LifecycleMessage>(OnLifecycleMessage);
             return base.Initialize();
         }
 

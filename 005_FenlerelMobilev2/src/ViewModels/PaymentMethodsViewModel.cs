@@ -55,7 +55,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             base.ViewAppearing();
             // Appearing also happens on the first show, so this can overlap the call made by
-            // Initialize. The retreivingCards flag turns the second call into a no-op.
+            // Initialize. The retrievingCards flag turns the second call into a no-op.
             MvvmCross.ViewModels.MvxNotifyTask.Create(GetPaymentCards(), OnMvxNotifyTaskException);
         }
          
@@ -73,12 +73,12 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             // The flag is set before the await and cleared after it, also when the service throws,
             // so only one fetch runs at a time.
-            if (retreivingCards)
+            if (retrievingCards)
             {
                 //We are still waiting for other info to process code restricts users from multiple clicks.
                 return;
             }
-            retreivingCards = true;
+            retrievingCards = true;
             try
             {
                 List<PaymentCardsViewModel> paymentCards = await userService.GetPaymentCards();
@@ -92,7 +92,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             }
             finally
             {
-                retreivingCards = false;
+                retrievingCards = false;
             }
         }
 
@@ -101,6 +101,6 @@ namespace Fenlerel.Mobile.v2.ViewModels
             Log.Error(exception.Message);
         }
 
-        private bool retreivingCards;
+        private bool retrievingCards;
     }
 }

@@ -47,7 +47,7 @@ namespace Fenlerel.Tests.App
             using (phone.ApiFails())
             {
                 await phone.SelectTab("Account");
-                await phone.WaitFor(() => !Phone.Field<bool>(methods.BindingContext, "retreivingCards"), "the failed fetch to end");
+                await phone.WaitFor(() => !Phone.Field<bool>(methods.BindingContext, "retrievingCards"), "the failed fetch to end");
             }
 
             await phone.Ui(() => methods.TapText("Add Payment Method"));
@@ -196,7 +196,7 @@ namespace Fenlerel.Tests.App
             using (phone.ApiFails())
             {
                 await phone.SelectTab("Account");
-                await phone.WaitFor(() => !Phone.Field<bool>(page.BindingContext, "retreivingAddresses"), "the failed fetch to end");
+                await phone.WaitFor(() => !Phone.Field<bool>(page.BindingContext, "retrievingAddresses"), "the failed fetch to end");
             }
             lock (phone.Store)
             {
