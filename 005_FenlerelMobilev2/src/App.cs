@@ -27,9 +27,9 @@ namespace Fenlerel.Mobile.v2
 
             // A missing key reads as false, so a fresh install starts on the tutorial; this method
             // never writes the key.
-            var InstallDateTime = Preferences.Get("HasSeenIntroduction", defaultValue: false);
+            var hasSeenIntroduction = Preferences.Get("HasSeenIntroduction", defaultValue: false);
 
-            if (!InstallDateTime)
+            if (!hasSeenIntroduction)
             {
                 this.RegisterAppStart<TutorialViewModel>();
             }
