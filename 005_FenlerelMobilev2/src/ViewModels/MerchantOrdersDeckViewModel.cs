@@ -97,13 +97,13 @@ namespace Fenlerel.Mobile.v2.ViewModels
                 // Orders whose status is none of 1, 2 or 3 are dropped from every group. Each group is
                 // sorted oldest first by Date.
                 newOrders.ReplaceRange(orders
-                    .Where(item => item.Status == 1 /*Placed*/)
+                    .Where(item => item.Status == (int)OrderStatus.Placed)
                     .OrderBy(item => item.Date));
                 preparingOrders.ReplaceRange(orders
-                    .Where(item => item.Status == 2 /*Accepted*/)
+                    .Where(item => item.Status == (int)OrderStatus.Accepted)
                     .OrderBy(item => item.Date));
                 readyOrders.ReplaceRange(orders
-                    .Where(item => item.Status == 3 /*Done*/)
+                    .Where(item => item.Status == (int)OrderStatus.Done)
                     .OrderBy(item => item.Date));
 
                 Log.Trace($"Found {orders.Count} orders");
