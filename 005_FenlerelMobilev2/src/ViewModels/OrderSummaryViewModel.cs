@@ -45,8 +45,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         private MvxSubscriptionToken securityCodeMessageSubscription;
         private MvxSubscriptionToken consentMessageSubscription;
-        private bool passwordResetCodeAccepted = false;
-        private int passwordResetCode = 0;
+        private bool securityCodeAccepted = false;
+        private int enteredSecurityCode = 0;
 
         private List<string> tableNames;
 
@@ -620,7 +620,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                     {
                         // Cleared before every prompt so that a code accepted on an earlier attempt
                         // cannot submit this order.
-                        passwordResetCodeAccepted = false;
+                        securityCodeAccepted = false;
                         // The security code popup reports back by message, so the wait is tied to the
                         // page's Disappearing event. AutoReset means one Set releases exactly one
                         // wait.
@@ -647,9 +647,9 @@ namespace Fenlerel.Mobile.v2.ViewModels
                         ShowProcessing(true);
                         // This stays false when the popup is dismissed without a passing code, so
                         // closing it ends OnPay with no order submitted.
-                        if (passwordResetCodeAccepted)
+                        if (securityCodeAccepted)
                         {
-                            result = await SubmitOrder(passwordResetCode);
+                            result = await SubmitOrder(enteredSecurityCode);
                         }
                     }
                 }
@@ -674,8 +674,8 @@ namespace Fenlerel.Mobile.v2.ViewModels
         {
             if (obj.Reason == SecurityCodeMessage.ReasonCode.SecurityCodeEntered)
             {
-                passwordResetCodeAccepted = true;
-                passwordResetCode = obj.SecurityNumber;
+                securityCodeAccepted = true;
+                enteredSecurityCode = obj.SecurityNumber;
             }
         }
 
@@ -701,7 +701,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
             // The card sent to the server is userService.SelectedCard, not SelectedCard.Value.
             // They are kept equal by OnPaymentMethod and GetPaymentCards.
-            var (orderId, prompt) = await cartService.SubmitOrder(Cart.Value, code, userService.SelectedCard?.PaymentCardsEntityID, utcDate, eventGuid ?? null, DeliveryAddress.Value?.AddressEntityID, customOptionSelection, PromotionCode.Value);
+            var (orderId, prompt) = await cartService.SubmitOrder(Cart.Value, code, userService.SelectedCard?.PaymentCardsEntityID, utcDate, eventGuid, DeliveryAddress.Value?.AddressEntityID, customOptionSelection, PromotionCode.Value);
 
             ShowProcessing(false);
 
