@@ -541,13 +541,13 @@ namespace Fenlerel.Mobile.v2.Services
         #region Publics
 
 
-        public void ClearCart(Guid venueId)
+        public void ClearCart(Guid terminalId)
         {
             // Publishes Cleared only when a cart was actually removed. Carts are keyed by till ID,
-            // so the venueId passed here is compared with TerminalId.
-            if (carts.RemoveAll(cart => cart.TerminalId == venueId) > 0)
+            // so the terminalId passed here is compared with TerminalId.
+            if (carts.RemoveAll(cart => cart.TerminalId == terminalId) > 0)
             {
-                messenger.Publish(new CartMessage(this, CartMessage.ReasonCode.Cleared, venueId));
+                messenger.Publish(new CartMessage(this, CartMessage.ReasonCode.Cleared, terminalId));
             }
         }
 
@@ -691,8 +691,8 @@ namespace Fenlerel.Mobile.v2.Services
                     // give a shorter list.
                     if (fav.Count < 5)
                     {
-                        var ramain = 5 - fav.Count;
-                        for (int i = 0; i < ramain; i++)
+                        var remain = 5 - fav.Count;
+                        for (int i = 0; i < remain; i++)
                         {
                             var item = categoryCache.FirstOrDefault(category => !fav.Exists(favorite => favorite.CategoryEntityID == category.CategoryEntityID));
                             if (item != null)
