@@ -8,7 +8,7 @@ using Fenlerel.Legacy.Common;
 using static Fenlerel.Legacy.Common.MobileRequestModels;
 using Fenlerel.Mobile.v2.Services.Interfaces;
 using System.Threading.Tasks;
-using FacebookLoginResult = Fenlerel.Common.DomainClasses.Interfaces.Mobile.LOGIN_Response;
+using LoginResult = Fenlerel.Common.DomainClasses.Interfaces.Mobile.LOGIN_Response;
 using System.Collections.Generic;
 using Fenlerel.Common.DomainClasses.Interfaces.Mobile;
 using System.Net.Http;
@@ -178,7 +178,7 @@ namespace Fenlerel.Mobile.v2.Services
             IsBusy = true;
             // Email, Facebook, Apple and Google logins all deserialize into the same response type
             // and succeed only on a non-empty response.token.
-            var (loginResult, failData) = await SendRequestAsync<FacebookLoginResult>(GlobalSettings.Instance.LoginEndpoint, HttpMethod.Post, null, credentials);
+            var (loginResult, failData) = await SendRequestAsync<LoginResult>(GlobalSettings.Instance.LoginEndpoint, HttpMethod.Post, null, credentials);
             IsBusy = false;
 
             if (loginResult != null && !string.IsNullOrEmpty(loginResult.response.token))
@@ -236,7 +236,7 @@ namespace Fenlerel.Mobile.v2.Services
                             deviceID = CrossDeviceInfo.Current.Id
                         };
 
-                        var (loginResult, failData) = await SendRequestAsync<FacebookLoginResult>(GlobalSettings.Instance.LoginWithFacebookEndpoint, HttpMethod.Post, null, loginRequest);
+                        var (loginResult, failData) = await SendRequestAsync<LoginResult>(GlobalSettings.Instance.LoginWithFacebookEndpoint, HttpMethod.Post, null, loginRequest);
                         // Cleared here because the shared exit path below is skipped on success.
                         IsBusy = false;
 
@@ -318,7 +318,7 @@ namespace Fenlerel.Mobile.v2.Services
                 request.Token = account.Token;
                 request.RealUserStatus = account.RealUserStatus;
 
-                var (loginResult, failData) = await SendRequestAsync<FacebookLoginResult>(GlobalSettings.Instance.LoginWithAppleEndpoint, HttpMethod.Post, null, request);
+                var (loginResult, failData) = await SendRequestAsync<LoginResult>(GlobalSettings.Instance.LoginWithAppleEndpoint, HttpMethod.Post, null, request);
                 IsBusy = false;
 
                 if (loginResult != null && !string.IsNullOrEmpty(loginResult.response.token))
@@ -377,7 +377,7 @@ namespace Fenlerel.Mobile.v2.Services
                 request.Name = account.Name;
                 request.Token = account.Token;
 
-                var (loginResult, failData) = await SendRequestAsync<FacebookLoginResult>(GlobalSettings.Instance.LoginWithGoogleEndpoint, HttpMethod.Post, null, request);
+                var (loginResult, failData) = await SendRequestAsync<LoginResult>(GlobalSettings.Instance.LoginWithGoogleEndpoint, HttpMethod.Post, null, request);
                 IsBusy = false;
 
                 if (loginResult != null && !string.IsNullOrEmpty(loginResult.response.token))
