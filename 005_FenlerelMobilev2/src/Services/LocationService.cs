@@ -101,7 +101,6 @@ namespace Fenlerel.Mobile.v2.Services
 
 		private void PositionError(object sender, PositionErrorEventArgs e)
 		{
-			var myError = e.Error;
 			HasPermissions = false;
         }
 

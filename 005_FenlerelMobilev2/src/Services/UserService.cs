@@ -315,7 +315,7 @@ namespace Fenlerel.Mobile.v2.Services
         {
             // Two separate confirmations must both be accepted before the delete request is sent;
             // cancelling either returns false with no request made.
-            var resetConfirm = await dialogs.ConfirmAsync(new ConfirmConfig()
+            var firstConfirm = await dialogs.ConfirmAsync(new ConfirmConfig()
             {
                 Title = "Delete Account",
                 Message = "Are you sure you want to delete your account?",
@@ -323,7 +323,7 @@ namespace Fenlerel.Mobile.v2.Services
                 OkText = "Continue"
             });
 
-            if (resetConfirm)
+            if (firstConfirm)
             {
                 var deleteConfirm = await dialogs.ConfirmAsync(new ConfirmConfig()
                 {

@@ -454,7 +454,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
             ///Check that all conditions are met 
             /// besides making sure they meet the minimum requirements we also want to 
             /// check that they meet them by summing up the variants
-            var (isValid, message) = CheckIfWeMeetSelectionRequirments();
+            var (isValid, message) = CheckIfWeMeetSelectionRequirements();
             if (isValid)
             {
                 // Sets, rather than adds to, the quantity for this product with this exact option
@@ -470,11 +470,11 @@ namespace Fenlerel.Mobile.v2.ViewModels
         }
 
         /// <summary>
-        /// CheckIfWeMeetSelectionRequirments
+        /// CheckIfWeMeetSelectionRequirements
         /// Checks if we meet selection requirmeents by adding up the min,max or single quantities with proper restraints
         /// </summary>
         /// <returns></returns>
-        private (bool, string) CheckIfWeMeetSelectionRequirments()
+        private (bool, string) CheckIfWeMeetSelectionRequirements()
         {
             ///Use this variable determine the amount of variants,
             ///huge assumption is made if you only have one variant picker (e.g 3 milks) then the sum of that variant is the quantity

@@ -137,7 +137,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                     if (title == null) title = "";
                     if (body == null) body = "";
 
-                    var x = await this.dialogs.ConfirmAsync(new ConfirmConfig
+                    var viewOrder = await this.dialogs.ConfirmAsync(new ConfirmConfig
                     {
                         Title = title,
                         Message = body,
@@ -145,7 +145,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
                         CancelText = "Close"
                     });
 
-                    if (x)
+                    if (viewOrder)
                     {
                         // The My Orders tab is selected first so the order details open on top of
                         // that tab.
