@@ -99,7 +99,7 @@ namespace Fenlerel.Mobile.v2.ViewModels
 
         }
 
-        public void OnForgottonPassword()
+        public void OnForgottenPassword()
         {
             this.NavigationService.Navigate<ForgotPasswordViewModel>();
         }
